@@ -13,5 +13,8 @@ namespace Util.Tools
         DISPLAY_TYPE_AMD = 1,
         DISPLAY_TYPE_QUALCOMM = 2,
         DISPLAY_TYPE_AMD_NEW = 3,
+        DISPLAY_DEVICE_NVIDIA = 4,
+        DISPLAY_DEVICE_NormalIntel = DISPLAY_TYPE_INTEL,
+        DISPLAY_DEVICE_AMD = DISPLAY_TYPE_AMD,
     };
 }
