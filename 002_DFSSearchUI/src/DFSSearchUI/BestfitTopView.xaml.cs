@@ -520,12 +520,9 @@ namespace DFSSearchUI
                 return null;
             }
 
-            PluginType pluginType = item.Type;
             MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
-            // The owning plugin is found by comparing its PluginName with the enum name of the
-            // item's type. A plugin named differently from its PluginType is never found, and the
-            // mouse, Ctrl+C and delete forwarding does nothing for it.
-            IPluginView pluginView = mainWindow.GetPcPlugins().Find(x => { return x.PluginName == pluginType.ToString(); });
+            // The owning plugin is the one whose PluginName the item carries.
+            IPluginView pluginView = mainWindow.GetPcPlugins().Find(x => { return x.PluginName == item.PluginName; });
             return pluginView;
         }
 
@@ -939,9 +936,8 @@ namespace DFSSearchUI
         {
             BaseFileInfo context = (sender as MenuItem)?.DataContext as BaseFileInfo;
 
-            PluginType pluginType = context.Type;
             MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
-            IPluginView pluginView = mainWindow.GetPcPlugins().Find(x => { return x.PluginName == pluginType.ToString(); });
+            IPluginView pluginView = mainWindow.GetPcPlugins().Find(x => { return x.PluginName == context.PluginName; });
             if (pluginView != null)
             {
                 pluginView.TopView.ItemTopCopyLink(context);

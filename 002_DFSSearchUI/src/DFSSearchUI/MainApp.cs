@@ -20,7 +20,7 @@ namespace DFSSearchUI
             try
             {
                 // Crash reporting is optional: a failure is only logged and startup continues.
-                DumpReporter.RegisterCrashHandler(true, false, 1);
+                CPPDLL.RegisterCrashHandler(true, false, 1);
             }
             catch (Exception e)
             {

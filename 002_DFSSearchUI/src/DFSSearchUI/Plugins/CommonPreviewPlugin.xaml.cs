@@ -433,7 +433,7 @@ namespace DFSSearchUI.Plugins
         /// <param name="item"></param>
         private void ShowFileIcon(CommonFileInfo item)
         {
-            if (item.DeviceType == PluginDeviceType.Remote)
+            if (item.DeviceType == PluginDeviceType.PluginDeviceRemote)
             {
                 ShowRemoteFileIcon(item);
             }

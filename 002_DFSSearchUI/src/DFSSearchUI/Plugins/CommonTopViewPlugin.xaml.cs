@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DFSSearchPluginCommonModle;
-using DFSSearchPetalEngine.Engine.Plugin.Service;
 using DFSSearchPetalEngine.Infrastructure.Helper;
 using DFSSearchUI.Models;
 using DFSSearchUI.Utils;
@@ -208,7 +207,7 @@ namespace DFSSearchUI.Plugins
             var fileSizeTip = (panel.Children[1] as TextBlock);
             var fileSizeStr = FileHelper.FormatToolTipFileSizeStr(fileItem.FileSize);
             // Apps have no file size, so that line is hidden.
-            if (fileItem.Type == PluginType.App)
+            if (fileItem.Type == PluginType.Programs)
                 panel.Children[1].Visibility = Visibility.Collapsed;
             else
                 fileSizeTip.Text = string.Format(App.provider.Document.SelectSingleNode("resources/string[@name='IDS_DFSSEARCH_FILE_SIZE']").InnerText, fileSizeStr);
@@ -503,7 +502,7 @@ namespace DFSSearchUI.Plugins
             // or mobile value. Otherwise the last value is kept.
             if (mainWindow.RbRemoteDevice.IsChecked == null || !(bool) mainWindow.RbRemoteDevice.IsChecked) return;
             var countTypeInt = (int) mainWindow.RbRemoteDevice.Tag;
-            if (countTypeInt == (int) SearchDeviceType.PCDevice || countTypeInt == (int) SearchDeviceType.MobileDevice)
+            if (countTypeInt == (int) SearchDeviceType.REMOTE || countTypeInt == (int) SearchDeviceType.PAD)
             {
                 Category = countTypeInt;
             }

@@ -8,38 +8,38 @@ namespace DFSSearchUI.Utils
     {
         /// <summary>
         /// Maps a result category to its reporting tab name, and any value without a case returns
-        /// an empty string. PLG_J_SRP maps to "other" and PLG_J_ZIP maps to "archive".
+        /// an empty string. Others maps to "other" and Archives maps to "archive".
         /// </summary>
         public static String GetTabNameByType(PluginType type)
         {
             string tabName = string.Empty;
             switch (type)
             {
-                case PluginType.PLG_J_RESOURCE:
+                case PluginType.Programs:
                     tabName = "apps";
                     break;
-                case PluginType.PLG_J_WEBURL:
+                case PluginType.Web:
                     tabName = "web";
                     break;
-                case PluginType.PLG_J_DOCIMENT:
+                case PluginType.Documents:
                     tabName = "doc";
                     break;
-                case PluginType.PLG_J_PICTURE:
+                case PluginType.Images:
                     tabName = "image";
                     break;
-                case PluginType.PLG_J_MUSIC:
+                case PluginType.Audio:
                     tabName = "audio";
                     break;
-                case PluginType.PLG_J_FOLDER:
+                case PluginType.Folders:
                     tabName = "folder";
                     break;
-                case PluginType.PLG_J_SRP:
+                case PluginType.Others:
                     tabName = "other";
                     break;
-                case PluginType.PLG_J_ZIP:
+                case PluginType.Archives:
                     tabName = "archive";
                     break;
-                case PluginType.PLG_J_VIDEO:
+                case PluginType.Videos:
                     tabName = "video";
                     break;
             }

@@ -112,7 +112,7 @@ namespace DFSSearchUI.Utils
         /// Breadth-first search, so the shallowest match wins; children are scanned last to first
         /// within each level.
         /// </summary>
-        public static T FindChild<T>(DependencyObject root) where T : class
+        public static T FindChild<T>(this DependencyObject root) where T : class
         {
             var unvisited = new Queue<DependencyObject>();
             unvisited.Enqueue(root);

@@ -1,0 +1,25 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Word;
+
+/// <summary>
+/// Embedded Template interface exposing only Saved.
+/// </summary>
+[ComImport]
+[Guid("0002096A-0000-0000-C000-000000000046")]
+[TypeIdentifier]
+public interface Template
+{
+	/// <summary>
+	/// False before Quit keeps Word from asking to save the template.
+	/// </summary>
+	bool Saved
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		get;
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		[param: In]
+		set;
+	}
+}
