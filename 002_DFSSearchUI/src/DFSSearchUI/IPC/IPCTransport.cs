@@ -104,10 +104,10 @@ namespace DFSSearchUI.IPC
         public event Action<SearchSpecificTypeRet_IPC> OnRecvSearchSpecificTypeRet;
         public event Action<GetFileInfoRet_IPC> OnRecvGetFileInfoRet;
         /// <summary>
-        /// A file added or deleted on disk (FileInfo_IPC.UpdateStatus "ADD" or "DELETE"), with its
-        /// file type.
+        /// A file added or deleted on disk: its file type and a pointer to its FileInfo_IPC
+        /// (UpdateStatus "ADD" or "DELETE"), valid while the handler runs.
         /// </summary>
-        public event Action<FileTypeEnum, FileInfo_IPC> OnRecvFileUpdate;
+        public event Action<FileTypeEnum, IntPtr> OnRecvFileUpdate;
         public event Action<RemoteServiceStatusCode_IPC> OnRecvRemoteServiceStatus;
 
         public static IPCTransport GetInstance()
@@ -247,7 +247,7 @@ namespace DFSSearchUI.IPC
             Register(MsgType.RemoteSearchAllRet, (data, param) => OnRecvRemoteSearchAllRet?.Invoke(Marshal.PtrToStructure<RemoteSearchAllRet_IPC>(data)));
             Register(MsgType.SearchSpecificTypeRet, (data, param) => OnRecvSearchSpecificTypeRet?.Invoke(Marshal.PtrToStructure<SearchSpecificTypeRet_IPC>(data)));
             Register(MsgType.GetFileInfoRet, (data, param) => OnRecvGetFileInfoRet?.Invoke(Marshal.PtrToStructure<GetFileInfoRet_IPC>(data)));
-            Register(MsgType.FileUpdate, (data, param) => OnRecvFileUpdate?.Invoke((FileTypeEnum)param, Marshal.PtrToStructure<FileInfo_IPC>(data)));
+            Register(MsgType.FileUpdate, (data, param) => OnRecvFileUpdate?.Invoke((FileTypeEnum)param, data));
             Register(MsgType.RemoteServiceStatus, (data, param) => OnRecvRemoteServiceStatus?.Invoke(Marshal.PtrToStructure<RemoteServiceStatusCode_IPC>(data)));
         }
 
