@@ -205,9 +205,9 @@ namespace DFSSearchUI
                 return;
             }
             SearchDeviceType device = (SearchDeviceType)message.searchDeviceType;
-            foreach (IPluginView plugin in pcPlugins)
+            foreach (FileTypeEnum fileType in pcPlugins.Select(plugin => CommonTool.PluginNameToType(plugin.PluginName)).Except(RemoteFileTypes))
             {
-                ShowResults(CommonTool.PluginNameToType(plugin.PluginName), 0, 0, null, device);
+                ShowResults(fileType, 0, 0, null, device);
             }
             ShowResults(FileTypeEnum.Doc, message.documentHitCount, message.documentFilesLength, message.documentFiles, device);
             ShowResults(FileTypeEnum.Img, message.imageHitCount, message.imageFilesLength, message.imageFiles, device);
