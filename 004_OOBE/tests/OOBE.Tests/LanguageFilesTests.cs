@@ -1,0 +1,48 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using Xunit;
+
+public class LanguageFilesTests
+{
+    // Every code App.IsSupportLanguage accepts; LoadLanguageResource loads "<code>.xaml" for it.
+    private static readonly string[] Codes =
+    {
+        "ar_EG", "ar_QA", "ar_SA", "bg_BG", "bs_BA", "cs_CZ", "da_DK", "de_DE", "el_GR",
+        "en_GB", "en_US", "es_ES", "es_MX", "es_US", "et_EE", "fa_IR", "fi_FI", "fr_CA",
+        "fr_FR", "hr_HR", "hu_HU", "in_ID", "it_IT", "iw_IL", "ja_JP", "kk_KZ", "km_KH",
+        "ko_KR", "lo_LA", "lt_LT", "lv_LV", "mk_MK", "my_MM", "nb_NO", "ne_NP", "nl_NL",
+        "pl_PL", "pt_BR", "pt_PT", "ro_RO", "ru_RU", "sk_SK", "sl_SI", "sr_Latn_RS", "sv_SE",
+        "th_TH", "tr_TR", "vi_VN", "zh_CN", "zh_HK", "zh_TW", "zz_ZX"
+    };
+
+    [Fact]
+    public void EverySupportedLanguageHasItsCompiledDictionary()
+    {
+        Assembly oobe = Assembly.Load("OOBE");
+        // App derives from WPF's Application, which Mono cannot load, so the codes that
+        // IsSupportLanguage compares the language with are read from its IL.
+        MethodDefinition isSupportLanguage = AssemblyDefinition.ReadAssembly(oobe.Location).MainModule
+            .GetType("OOBE.App").Methods.Single(method => method.Name == "IsSupportLanguage");
+        var accepted = isSupportLanguage.Body.Instructions.Where(i => i.OpCode == OpCodes.Ldstr).Select(i => (string)i.Operand).ToList();
+        var compiled = new HashSet<string>();
+        using (var reader = new ResourceReader(oobe.GetManifestResourceStream("OOBE.g.resources")))
+        {
+            foreach (DictionaryEntry entry in reader)
+            {
+                compiled.Add((string)entry.Key);
+            }
+        }
+
+        Assert.Equal(52, Codes.Length);
+        foreach (string code in Codes)
+        {
+            Assert.Contains(code, accepted);
+            Assert.Contains(code.ToLowerInvariant() + ".baml", compiled);
+        }
+    }
+}
