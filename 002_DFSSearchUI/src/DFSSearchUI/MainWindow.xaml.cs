@@ -46,12 +46,10 @@ namespace DFSSearchUI
         public MainWindow()
         {
             InitializeComponent();
+            // Wired once every page element exists.
+            PageTabs.SelectionChanged += PageTabs_SelectionChanged;
             LocalPreviewContent.Content = new CommonPreviewPlugin(FileTypeEnum.All, (int)SearchDeviceType.LOCAL) { PluginName = FileTypeEnum.All.ToString() };
             RbRemoteDevice.Tag = (int)SearchDeviceType.REMOTE;
-            if (isITVersion)
-            {
-                BtnShare.Visibility = Visibility.Collapsed;
-            }
 
             // Replies point into the service's memory, so they are read on the UI thread before the
             // callback returns.
@@ -68,7 +66,7 @@ namespace DFSSearchUI
 
         /// <summary>
         /// Creates a plugin view per file type but All, its page and its top view on the
-        /// all-results page.
+        /// all-results page. A page starts hidden, and a top view until its type has hits.
         /// </summary>
         public void InitPlugins()
         {
@@ -87,12 +85,15 @@ namespace DFSSearchUI
                 };
                 plugin.Initialize(TOP_COUNT);
                 ITopView topView = plugin.TopView;
+                ((UIElement)topView).Visibility = Visibility.Collapsed;
                 topView.SelectionChanged += (pluginName, item) => ShowTopItem(topView, item);
                 topView.HeaderClick += TopView_HeaderClick;
                 pcPlugins.Add(plugin);
                 TopViewPanel.Children.Add((UIElement)topView);
+                plugin.Visibility = Visibility.Collapsed;
+                Pages.Children.Add(plugin);
 
-                TabItem page = new TabItem { Header = plugin.PluginDisplayName, Content = plugin, Tag = fileType };
+                TabItem page = new TabItem { Header = plugin.PluginDisplayName, Tag = fileType };
                 page.PreviewMouseLeftButtonDown += (sender, e) => CountClick(dataReporter.FileTypeClickTimesMap, fileType);
                 PageTabs.Items.Add(page);
             }
@@ -111,11 +112,17 @@ namespace DFSSearchUI
         }
 
         /// <summary>
-        /// The best matches are chosen among every type's top results.
+        /// The best matches are chosen among every type's top results. Their exposure is reported
+        /// once a search, when they are first shown.
         /// </summary>
         public void SetBestFitResults()
         {
             BestfitView.UpdateItems(pcPlugins.SelectMany(plugin => plugin.TopView.GetItems() ?? Enumerable.Empty<BaseFileInfo>()).ToList());
+            if (BestfitView.BestVisibility == Visibility.Visible && !BestfitView.DispDataReportFlag)
+            {
+                BestfitView.ReportBestMatchesTypeExposureTimes();
+                BestfitView.DispDataReportFlag = true;
+            }
         }
 
         /// <summary>
@@ -157,6 +164,7 @@ namespace DFSSearchUI
                 plugin.KeywodsChanged(currentKeywords, seqId);
             }
             BestfitView.ClearItems();
+            BestfitView.DispDataReportFlag = false;
             HideTopItem();
             if (string.IsNullOrEmpty(currentKeywords))
             {
@@ -277,7 +285,8 @@ namespace DFSSearchUI
         }
 
         /// <summary>
-        /// A file of this PC added or deleted while its results are shown.
+        /// A file of this PC added or deleted while its results are shown. An added file counts as
+        /// one more hit of its type; the views lower the count for a deleted one.
         /// </summary>
         private void OnFileUpdate(FileTypeEnum fileType, IntPtr fileInfo)
         {
@@ -292,12 +301,18 @@ namespace DFSSearchUI
             ObservableCollection<CommonFileInfo> updates = new ObservableCollection<CommonFileInfo> { info };
             plugin.UpdateItems(updates);
             plugin.TopView.UpdateItems(updates);
+            if (info.UpdateStatus == "ADD")
+            {
+                plugin.HitCount++;
+                plugin.TopView.HitCount++;
+            }
             SetBestFitResults();
         }
 
         /// <summary>
         /// The remote device can be chosen while its search service runs; its button shows its
-        /// name and holds its device type.
+        /// name and holds its device type. Once its service has started, the chosen remote device
+        /// is searched, which ends the loading that the start turned on.
         /// </summary>
         private void OnRemoteServiceStatus(RemoteServiceStatusCode_IPC status)
         {
@@ -308,6 +323,10 @@ namespace DFSSearchUI
                     RbRemoteDevice.Tag = status.remoteDeviceType;
                     RbRemoteDevice.Content = status.blueToothName;
                     RbRemoteDevice.Visibility = Visibility.Visible;
+                    if (status.serviceStatusCode == RemoteSearchServiceStatusCode.E_REMOTE_SEARCH_START_OK && RbRemoteDevice.IsChecked == true)
+                    {
+                        RbDevice_Checked(RbRemoteDevice, null);
+                    }
                     break;
                 case RemoteSearchServiceStatusCode.E_REMOTE_SEARCH_START_ING:
                     if (RbRemoteDevice.IsChecked == true)
@@ -343,6 +362,29 @@ namespace DFSSearchUI
         }
 
         /// <summary>
+        /// A page is shown through its view's Visibility, which the view reads to show or hide its
+        /// preview and keep its scroll offset; the all-results page's preview goes with its page.
+        /// </summary>
+        private void PageTabs_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            object shownType = (PageTabs.SelectedItem as TabItem)?.Tag;
+            foreach (IPluginView plugin in pcPlugins)
+            {
+                ((UIElement)plugin).Visibility = Equals(CommonTool.PluginNameToType(plugin.PluginName), shownType) ? Visibility.Visible : Visibility.Collapsed;
+            }
+            AllResultsPage.Visibility = shownType == null ? Visibility.Visible : Visibility.Collapsed;
+            IPreviewView preview = LocalPreviewContent.Content as IPreviewView;
+            if (shownType == null)
+            {
+                preview?.Show();
+            }
+            else
+            {
+                preview?.Hide();
+            }
+        }
+
+        /// <summary>
         /// A top view's header shows the page of its type.
         /// </summary>
         private void TopView_HeaderClick(string pluginName)
@@ -362,7 +404,8 @@ namespace DFSSearchUI
 
         /// <summary>
         /// One result is selected on the all-results page at a time; it is previewed with the
-        /// actions for its kind.
+        /// actions for its kind, as a per-type page does: none for a result that is not on this
+        /// PC, and no Share for a folder or in the IT version.
         /// </summary>
         private void ShowTopItem(ITopView source, BaseFileInfo item)
         {
@@ -379,9 +422,11 @@ namespace DFSSearchUI
             }
             selectedTopItem = item;
             (LocalPreviewContent.Content as IPreviewView).LoadPreview(item);
+            bool isLocal = deviceType == SearchDeviceType.LOCAL;
             bool isProgram = item.Type == PluginType.Programs;
-            CommonPopup.Visibility = isProgram ? Visibility.Collapsed : Visibility.Visible;
-            programPopup.Visibility = isProgram ? Visibility.Visible : Visibility.Collapsed;
+            CommonPopup.Visibility = isLocal && !isProgram ? Visibility.Visible : Visibility.Collapsed;
+            programPopup.Visibility = isLocal && isProgram ? Visibility.Visible : Visibility.Collapsed;
+            BtnShare.Visibility = item.Type == PluginType.Folders || isITVersion ? Visibility.Collapsed : Visibility.Visible;
         }
 
         private void HideTopItem()
@@ -407,8 +452,15 @@ namespace DFSSearchUI
             RightClickMenuHelper.CopyFilePath(selectedTopItem);
         }
 
+        /// <summary>
+        /// The cut row, which its top view stored in selectListItem, is dimmed until the next press.
+        /// </summary>
         private void PopupCut_Click(object sender, RoutedEventArgs e)
         {
+            if (selectListItem?.DataContext == selectedTopItem)
+            {
+                selectListItem.Opacity = 0.6;
+            }
             if (RightClickMenuHelper.CheckFilePath(selectedTopItem))
             {
                 IPCTransport.CutFileToClipboard(selectedTopItem.FilePath);

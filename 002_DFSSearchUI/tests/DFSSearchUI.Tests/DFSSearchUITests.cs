@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using DFSSearchPluginCommonModle;
+using DFSSearchUI.IPC;
 using DFSSearchUI.Models;
 using DFSSearchUI.Utils;
 using Xunit;
@@ -79,6 +80,21 @@ public class DFSSearchUITests
     public void ProgramPathsLoseTheirPrefixAndIconIndex(string path, string expected)
     {
         Assert.Equal(expected, RightClickMenuHelper.SystemToolSetPath(path));
+    }
+
+    [Fact]
+    public void APadIsSearchedAsTheRemoteDevice()
+    {
+        NativeLog calls = new NativeLog("DFSSEARCHIPC_CALLS");
+        SearchAllParam_IPC param = new SearchAllParam_IPC
+        {
+            searchDeviceType = (int)SearchDeviceType.PAD, searchType = 1, version = 1, seqId = 7,
+            keywords = "report", queryTypes = "1,2,3", querySize = 30
+        };
+
+        IPCTransport.SearchAll(ref param);
+
+        Assert.Equal("SearchAll(2, 1, 1, 7, report, 1,2,3, 30)\n", calls.Text);
     }
 
     [Fact]

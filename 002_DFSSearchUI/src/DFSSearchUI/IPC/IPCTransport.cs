@@ -76,8 +76,8 @@ namespace DFSSearchUI.IPC
         public static extern void DataReport(string eventId, string json);
         [DllImport(ClientDll, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
         public static extern void OpenGalvorioShare(string filePath);
-        [DllImport(ClientDll, CallingConvention = CallingConvention.Cdecl)]
-        public static extern void SearchAll(ref SearchAllParam_IPC param);
+        [DllImport(ClientDll, CallingConvention = CallingConvention.Cdecl, EntryPoint = "SearchAll")]
+        private static extern void SearchAllNative(ref SearchAllParam_IPC param);
         [DllImport(ClientDll, CallingConvention = CallingConvention.Cdecl, EntryPoint = "SearchSpecificType")]
         private static extern void SearchSpecificTypeNative(ref SearchSpecificTypeParam_IPC param);
         [DllImport(ClientDll, CallingConvention = CallingConvention.Cdecl, EntryPoint = "GetFileInfo")]
@@ -141,6 +141,19 @@ namespace DFSSearchUI.IPC
         {
             byte[] name = Encoding.Unicode.GetBytes(CultureInfo.InstalledUICulture.Name + "\0");
             Array.Copy(name, buffer, Math.Min(name.Length, buffer.Length - 2));
+        }
+
+        /// <summary>
+        /// A search of every type. A PAD is searched as the remote device (2), the value the views'
+        /// own page requests send for it.
+        /// </summary>
+        public static void SearchAll(ref SearchAllParam_IPC param)
+        {
+            if (param.searchDeviceType == (int)SearchDeviceType.PAD)
+            {
+                param.searchDeviceType = (int)SearchDeviceType.REMOTE;
+            }
+            SearchAllNative(ref param);
         }
 
         public static void SearchSpecificType(SearchSpecificTypeParam_IPC param)
