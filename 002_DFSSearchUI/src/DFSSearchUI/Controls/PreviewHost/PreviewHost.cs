@@ -40,7 +40,8 @@ namespace DFSSearchUI.Controls.PreviewHost
         }
 
         /// <summary>
-        /// Prepares the file's preview in the background; a cancelled preparation reports nothing.
+        /// Prepares the file's preview in the background; a cancelled preparation reports nothing
+        /// and closes the Word document it opened, so that Word can quit later.
         /// </summary>
         public void PreparePreview(PreviewTaskInfo taskInfo)
         {
@@ -72,6 +73,10 @@ namespace DFSSearchUI.Controls.PreviewHost
                 {
                     if (taskInfo.token.IsCancellationRequested)
                     {
+                        if (word)
+                        {
+                            OfficeManager.Instance.CloseWord();
+                        }
                         return;
                     }
                     isWordPreview = word;

@@ -10,6 +10,7 @@ namespace Microsoft.Office.Interop.Word;
 [Guid("00020970-0000-0000-C000-000000000046")]
 [CoClass(typeof(ApplicationClass))]
 [TypeIdentifier]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 public interface Application : _Application
 {
 }
@@ -30,6 +31,7 @@ public class ApplicationClass
 [ComImport]
 [Guid("00020970-0000-0000-C000-000000000046")]
 [TypeIdentifier]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 public interface _Application
 {
 	[DispId(6)]

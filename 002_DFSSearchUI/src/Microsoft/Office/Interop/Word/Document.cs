@@ -9,6 +9,7 @@ namespace Microsoft.Office.Interop.Word;
 [ComImport]
 [Guid("0002096B-0000-0000-C000-000000000046")]
 [TypeIdentifier]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 public interface Document : _Document
 {
 }
@@ -19,6 +20,7 @@ public interface Document : _Document
 [ComImport]
 [Guid("0002096B-0000-0000-C000-000000000046")]
 [TypeIdentifier]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 public interface _Document
 {
 	[DispId(15)]
@@ -42,8 +44,10 @@ public interface _Document
 		set;
 	}
 
+	[DispId(42)]
 	Window ActiveWindow
 	{
+		[DispId(42)]
 		[return: MarshalAs(UnmanagedType.Interface)]
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		get;
@@ -52,6 +56,7 @@ public interface _Document
 	/// <summary>
 	/// Protects the document; the optional arguments go by ref as variants.
 	/// </summary>
+	[DispId(467)]
 	[MethodImpl(MethodImplOptions.InternalCall)]
 	void Protect([In] WdProtectionType Type, [In][Optional][MarshalAs(UnmanagedType.Struct)] ref object NoReset, [In][Optional][MarshalAs(UnmanagedType.Struct)] ref object Password, [In][Optional][MarshalAs(UnmanagedType.Struct)] ref object UseIRM, [In][Optional][MarshalAs(UnmanagedType.Struct)] ref object EnforceStyleLock);
 

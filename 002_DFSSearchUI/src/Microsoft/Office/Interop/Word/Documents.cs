@@ -12,6 +12,7 @@ namespace Microsoft.Office.Interop.Word;
 [Guid("0002096C-0000-0000-C000-000000000046")]
 [TypeIdentifier]
 [DefaultMember("Item")]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 public interface Documents : IEnumerable
 {
 	[DispId(2)]

@@ -11,6 +11,7 @@ namespace Microsoft.Office.Interop.Word;
 [Guid("00020985-0000-0000-C000-000000000046")]
 [TypeIdentifier]
 [DefaultMember("Range")]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 public interface HeaderFooter
 {
 	[DispId(0)]

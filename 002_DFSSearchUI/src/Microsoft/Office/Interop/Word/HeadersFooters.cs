@@ -12,6 +12,7 @@ namespace Microsoft.Office.Interop.Word;
 [Guid("00020984-0000-0000-C000-000000000046")]
 [TypeIdentifier]
 [DefaultMember("Item")]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 public interface HeadersFooters : IEnumerable
 {
 	/// <summary>

@@ -11,6 +11,7 @@ namespace Microsoft.Office.Interop.Word;
 [Guid("0002095E-0000-0000-C000-000000000046")]
 [TypeIdentifier]
 [DefaultMember("Text")]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 public interface Range
 {
 	[DispId(0)]

@@ -9,6 +9,7 @@ namespace Microsoft.Office.Interop.Word;
 [ComImport]
 [Guid("000209B1-0000-0000-C000-000000000046")]
 [TypeIdentifier]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 public interface Replacement
 {
 	[DispId(15)]

@@ -10,6 +10,7 @@ namespace Microsoft.Office.Interop.Word;
 [ComImport]
 [Guid("0002095A-0000-0000-C000-000000000046")]
 [TypeIdentifier]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 public interface Sections : IEnumerable
 {
 	/// <summary>

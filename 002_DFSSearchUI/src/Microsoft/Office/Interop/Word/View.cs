@@ -7,8 +7,9 @@ namespace Microsoft.Office.Interop.Word;
 /// Embedded View interface: what a pane or window shows and how.
 /// </summary>
 [ComImport]
-[Guid("00020965-0000-0000-C000-000000000046")]
+[Guid("000209A5-0000-0000-C000-000000000046")]
 [TypeIdentifier]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 public interface View
 {
 	[DispId(0)]

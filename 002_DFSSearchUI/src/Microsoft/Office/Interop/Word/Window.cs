@@ -9,6 +9,7 @@ namespace Microsoft.Office.Interop.Word;
 [ComImport]
 [Guid("00020962-0000-0000-C000-000000000046")]
 [TypeIdentifier]
+[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 public interface Window
 {
 	[DispId(0)]
@@ -46,8 +47,10 @@ public interface Window
 	/// <summary>
 	/// The window's HWND, as an integer.
 	/// </summary>
+	[DispId(39)]
 	int Hwnd
 	{
+		[DispId(39)]
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		get;
 	}
