@@ -15,7 +15,7 @@ namespace LCDAssistant
         public const uint monitorExtendFlag = 0x00000004 | 0x00000080;
 
         [DllImport("user32.dll")]
-        static extern Int64 SetDisplayConfig(uint numPathArrayElements,
+        static extern Int32 SetDisplayConfig(uint numPathArrayElements,
                                                IntPtr pathArray,
                                                uint numModeArrayElements,
                                                IntPtr modeArray,

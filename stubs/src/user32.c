@@ -3,7 +3,7 @@
 #include <stdint.h>
 #include "record.h"
 
-int64_t SetDisplayConfig(uint32_t numPathArrayElements, void *pathArray,
+int32_t SetDisplayConfig(uint32_t numPathArrayElements, void *pathArray,
                          uint32_t numModeArrayElements, void *modeArray, uint32_t flags)
 {
     stub_record("USER32_CALLS", "SetDisplayConfig(%u, %p, %u, %p, 0x%x) = 0", numPathArrayElements,
