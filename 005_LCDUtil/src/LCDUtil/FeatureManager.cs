@@ -27,8 +27,8 @@ namespace LCDUtil
         //LCD feature list
         private static string iccDestPath = "C:\\Windows\\System32\\spool\\drivers\\color\\";
         /// <summary>
-        /// Starts at 0 and can be set by both the embedded table and the update file; whichever
-        /// loads last wins.
+        /// Starts at 0 and can be set by both the embedded table and the update file; the update
+        /// file, once read, wins.
         /// </summary>
         private static int iccFileUpdatedFalg = 0;
 
@@ -174,13 +174,13 @@ namespace LCDUtil
         }
 
         /// <summary>
-        /// Returns true without touching the file when the cached value already matches. Load and
+        /// Returns true without touching the file when the flag it holds already matches. Load and
         /// Save are not wrapped, so a malformed or unwritable file throws to the caller.
         /// </summary>
         public static bool UpdateIccFlag(int iccUpdateFlag)
         {
-            // Compares against the cached value, which may not have been loaded from the file yet.
-            if (iccFileUpdatedFalg == iccUpdateFlag)
+            // Compares against the value read from the update file.
+            if (GetIccUpdateFlag() == iccUpdateFlag)
             {
                 return true;
             }
@@ -447,10 +447,10 @@ namespace LCDUtil
                         iccDestPath = iccDestPathNode.InnerText.ToString();
                     }
                     XmlNode iccUpdateNode = collectionNode.SelectSingleNode(".//isIccFileUpdated");
-                    if (iccUpdateNode != null)
+                    if (iccUpdateNode != null && !isIccUpdateFlagInit)
                     {
-                        // This flag is overwritten later if GetIccUpdateFlag reads the update
-                        // file.
+                        // The table's flag is only a default: it never replaces the one read
+                        // from the update file.
                         iccFileUpdatedFalg = Int32.Parse(iccUpdateNode.InnerText.ToString());
                     }
                     // Buffer of 1024 characters is what the native call can write into.

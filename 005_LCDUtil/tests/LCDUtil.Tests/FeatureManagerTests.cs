@@ -59,6 +59,8 @@ public class FeatureManagerTests
         File.WriteAllText(IccUpdateXml, "<config><isIccFileUpdated>1</isIccFileUpdated></config>");
         UseDevice("CurieM");
         Assert.Equal(1, FeatureManager.GetIccUpdateFlag());
+        Assert.True(FeatureManager.IsSupportEsd());
+        Assert.Equal(1, FeatureManager.GetIccUpdateFlag());
         Assert.True(FeatureManager.UpdateIccFlag(0));
         Assert.Contains("<isIccFileUpdated>0</isIccFileUpdated>", File.ReadAllText(IccUpdateXml));
 
