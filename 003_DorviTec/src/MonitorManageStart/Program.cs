@@ -79,14 +79,14 @@ namespace MonitorManageStart
                 LCDUtil.Logger.LoggerError("Main Exception:" + ex.Message);
             }
             // White-point setup runs even if the earlier steps throw, and its own failures are
-            // silently ignored.
+            // logged.
             try
             {
                 SetWhitePointData();
             }
-            catch
+            catch (Exception ex)
             {
-
+                LCDUtil.Logger.LoggerError("SetWhitePointData Exception:" + ex.Message);
             }
         }
 
@@ -178,9 +178,9 @@ namespace MonitorManageStart
             }
             catch (Exception e)
             {
-                // A parse or native failure is swallowed here so that ExitColorObject below still
+                // A parse or native failure is logged here so that ExitColorObject below still
                 // runs.
-                var s = e.Message;
+                LCDUtil.Logger.LoggerError("SetColorDll Exception:" + e.Message);
             }
 
             ExitColorObject();
@@ -191,10 +191,6 @@ namespace MonitorManageStart
         /// </summary>
         private static void SetColorForAmdNew(string strIniFilePath)
         {
-            // The AMD gamut is initialised for just this one call and released right after it. If
-            // a Parse throws, the UninitAdlGamut call is skipped.
-            InitAdlGamut();
-
             // Any non-zero IsEnableEyeProtect value becomes 255, so the native call only ever
             // receives 0 or 255.
             int eyeProtectValue = int.Parse(Read("EYEPROTECT", "IsEnableEyeProtect", "", strIniFilePath)) == 0 ? 0 : 255;
@@ -207,6 +203,9 @@ namespace MonitorManageStart
             // scale as the NVIDIA path.
             currentBlueProtect = currentBlueProtect/1000;
 
+            // The AMD gamut is initialised for just this one call, after every value has parsed,
+            // and released right after it.
+            InitAdlGamut();
             SetTemperatureForAMD(r, g, b, (uint)eyeProtectValue, currentBlueProtect);
 
             UninitAdlGamut();
@@ -258,6 +257,24 @@ namespace MonitorManageStart
                 return;
             }
  
+            // A value that does not parse releases the gamut and the colour object before it throws.
+            int Parse(string value)
+            {
+                try
+                {
+                    return int.Parse(value);
+                }
+                catch
+                {
+                    if (isAmd)
+                    {
+                        UninitAdlGamut();
+                    }
+                    ExitColorObject();
+                    throw;
+                }
+            }
+
             string tempValue;
             if (DisplayQuery.GetDisplayType() == DISPLAY_TYPE.DISPLAY_DEVICE_AMD)
             {
@@ -271,7 +288,7 @@ namespace MonitorManageStart
             {
                 tempValue = "1";
             }
-            IsFirstDefaultAdjust = int.Parse(tempValue);
+            IsFirstDefaultAdjust = Parse(tempValue);
             if (IsFirstDefaultAdjust != 0)
             {
                 tempValue = Read("WHITEPOINT", "IsEnableWhitePointAdjust", "", INIFilePath);
@@ -279,7 +296,7 @@ namespace MonitorManageStart
                 {
                     tempValue = "1";
                 }
-                IsEnableWhitePointAdjust = int.Parse(tempValue);
+                IsEnableWhitePointAdjust = Parse(tempValue);
                 // On the first run, adjustment stays enabled only if init, validation and
                 // SetWhitePointForAmd all succeed. The || operator short-circuits, so a failure
                 // skips the later calls.
@@ -440,6 +457,7 @@ namespace MonitorManageStart
                     {
                         var s = ex.Message;
                     }
+                    controlKey2?.Close();
                 }
                 userKey.Close();
 
