@@ -34,6 +34,11 @@ namespace OOBE
                 // The Hebrew resources are stored under "iw_IL".
                 cl = "iw_IL";
             }
+            else if (cl.ToUpper() == "ID_ID")
+            {
+                // The Indonesian resources are stored under "in_ID".
+                cl = "in_ID";
+            }
             else
             {
                 // Lowercases all but the last two characters and uppercases those two, e.g.

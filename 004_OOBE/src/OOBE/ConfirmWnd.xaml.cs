@@ -34,8 +34,10 @@ namespace OOBE
 
             if (currentLang=="ar-SA")
             {
-                this.DataContext = cd;
+                // The direction is set before the window is bound to it, as the field raises no
+                // change notification.
                 cd.isRightToLeft = FlowDirection.RightToLeft;
+                this.DataContext = cd;
                 // Flips the close glyph horizontally around its own centre, 12,12 for the 24 by 24
                 // grid.
                 System.Windows.Media.ScaleTransform trans = new ScaleTransform(-1, 1, closeBtn.Width / 2, closeBtn.Height / 2);

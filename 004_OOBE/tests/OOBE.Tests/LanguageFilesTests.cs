@@ -20,15 +20,28 @@ public class LanguageFilesTests
         "th_TH", "tr_TR", "vi_VN", "zh_CN", "zh_HK", "zh_TW", "zz_ZX"
     };
 
+    // App derives from WPF's Application, which Mono cannot load, so the strings an App method
+    // compares the language with, and gives it, are read from its IL in order.
+    private static List<string> Strings(string method)
+    {
+        MethodDefinition definition = AssemblyDefinition.ReadAssembly(Assembly.Load("OOBE").Location).MainModule
+            .GetType("OOBE.App").Methods.Single(m => m.Name == method);
+        return definition.Body.Instructions.Where(i => i.OpCode == OpCodes.Ldstr).Select(i => (string)i.Operand).ToList();
+    }
+
+    [Fact]
+    public void ModernHebrewAndIndonesianCodesLoadTheLegacyFiles()
+    {
+        List<string> strings = Strings("LoadLanguageResource");
+        Assert.Equal("iw_IL", strings[strings.IndexOf("HE_IL") + 1]);
+        Assert.Equal("in_ID", strings[strings.IndexOf("ID_ID") + 1]);
+    }
+
     [Fact]
     public void EverySupportedLanguageHasItsCompiledDictionary()
     {
         Assembly oobe = Assembly.Load("OOBE");
-        // App derives from WPF's Application, which Mono cannot load, so the codes that
-        // IsSupportLanguage compares the language with are read from its IL.
-        MethodDefinition isSupportLanguage = AssemblyDefinition.ReadAssembly(oobe.Location).MainModule
-            .GetType("OOBE.App").Methods.Single(method => method.Name == "IsSupportLanguage");
-        var accepted = isSupportLanguage.Body.Instructions.Where(i => i.OpCode == OpCodes.Ldstr).Select(i => (string)i.Operand).ToList();
+        List<string> accepted = Strings("IsSupportLanguage");
         var compiled = new HashSet<string>();
         using (var reader = new ResourceReader(oobe.GetManifestResourceStream("OOBE.g.resources")))
         {

@@ -75,12 +75,18 @@ public class UtilTests
         {
             Assert.Equal(false, Call("VersionXmlSupport"));
 
-            RegistryKey product = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Galvorio\PCManager");
-            product.SetValue("ProductName", "hubble-W19");
+            // Mono shares one handle for a key's every opening, so Util's Close ends this one too.
+            Action<string> productName = name =>
+            {
+                using (RegistryKey product = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Galvorio\PCManager"))
+                {
+                    product.SetValue("ProductName", name);
+                }
+            };
+            productName("hubble-W19");
             Assert.Equal(false, Call("VersionXmlSupport"));
-            product.SetValue("ProductName", "Darwin-W00");
+            productName("Darwin-W00");
             Assert.Equal(true, Call("VersionXmlSupport"));
-            product.Close();
         }
         finally
         {

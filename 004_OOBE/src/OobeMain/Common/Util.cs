@@ -33,17 +33,20 @@ namespace OobeMain.Common
                 }
                 if (once.GetValue("openonce") == null)
                 {
+                    once.Close();
                     upgradeKey.Close();
                     retKey.Close();
                     return false;
                 }
                 keyValue = once.GetValue("openonce").ToString();
+                once.Close();
                 if (!keyValue.Equals(""))
                 {
                     upgradeKey.Close();
                     retKey.Close();
                     return true;
                 }
+                upgradeKey.Close();
             }
             return false;
         }
@@ -225,9 +228,11 @@ namespace OobeMain.Common
             {
                 if (firstKey.GetValue("Version") == null)
                 {
+                    firstKey.Close();
                     return false;
                 }
                 keyValue = firstKey.GetValue("Version").ToString();
+                firstKey.Close();
                 if (keyValue.Equals(""))
                 {
                     return false;
@@ -259,7 +264,8 @@ namespace OobeMain.Common
 
         /// <summary>
         /// Returns true unless the model prefix is on the exclusion list from ProductFeature.xml.
-        /// Without the config directory the list is empty and any non-empty prefix passes.
+        /// Without the config directory, or with its file missing or malformed, the list is empty
+        /// and any non-empty prefix passes.
         /// </summary>
         public static bool VersionXmlSupport()
         {
@@ -272,7 +278,14 @@ namespace OobeMain.Common
             if (System.IO.Directory.Exists(productFilePath))
             {           
                 XmlDocument doc = new XmlDocument();
-                doc.Load(productFeatureFile);
+                try
+                {
+                    doc.Load(productFeatureFile);
+                }
+                catch (Exception)
+                {
+                    // A missing or malformed file leaves the document empty, so the list stays empty.
+                }
                 XmlNode productNode = doc.SelectSingleNode("//sqgdata");
                 if (productNode != null)
                 {
@@ -310,6 +323,7 @@ namespace OobeMain.Common
                 {
                     keyValue = firstKey.GetValue("ProductName").ToString();
                 }
+                firstKey.Close();
                 if (keyValue.Equals(""))
                 {
                     keyValue = VersionBios();
@@ -354,9 +368,11 @@ namespace OobeMain.Common
             {
                 if (firstKey.GetValue("SystemProductName") == null)
                 {
+                    firstKey.Close();
                     return "";
                 }
                 keyValue = firstKey.GetValue("SystemProductName").ToString();
+                firstKey.Close();
                 return keyValue;
             }
             #endregion
