@@ -73,10 +73,11 @@ namespace DFSSearchUI
 
         private void App_Startup(object sender, StartupEventArgs e)
         {
-            // Unsupported machines return here without creating any window.
+            // Unsupported machines shut down here without creating any window.
             if (!IPCTransport.IsSupportPangubz())
             {
                 Logger.Warn("Machine not support WifiAndBT.");
+                Shutdown();
                 return;
             }
 
@@ -412,7 +413,8 @@ namespace DFSSearchUI
         }
 
         /// <summary>
-        /// These handlers log the exception and then rethrow the same object.
+        /// These handlers log the exception. The unobserved-task handler, which runs on the
+        /// finalizer thread, then marks it observed; the other two rethrow the same object.
         /// </summary>
         private void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
         {
@@ -420,7 +422,7 @@ namespace DFSSearchUI
             string stack = "Dump  ****************TaskScheduler_UnobservedTaskException***********************";
             stack += "Unhandled exception:" + unhandledException;
             Logger.Debug(stack);
-            throw unhandledException;
+            e.SetObserved();
         }
 
         private void App_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)

@@ -643,8 +643,8 @@ namespace DFSSearchUI
         }
 
         /// <summary>
-        /// Category starts at 1 in the constructor. This method only moves it to 2 or 3 while the
-        /// remote device button is checked and never sets it back to 1.
+        /// Category starts at 1 in the constructor. This method moves it to 2 or 3 while the
+        /// remote device button is checked and back to 1 while it is not.
         /// </summary>
         private void ChangeCategory()
         {
@@ -656,6 +656,7 @@ namespace DFSSearchUI
             // A null IsChecked (indeterminate) counts as unchecked.
             if (!mainWindow.RbRemoteDevice.IsChecked.HasValue || !mainWindow.RbRemoteDevice.IsChecked.Value)
             {
+                this.Category = 1;
                 return;
             }
             // The unbox throws unless Tag holds a boxed int.
@@ -715,11 +716,11 @@ namespace DFSSearchUI
                 selectedIndex = listview.SelectedIndex;
             }
 
-            // The top two by score are computed first so an unchanged result set returns before
-            // the list is cleared. That keeps the current selection, tags and tooltip state when a
-            // refresh brings the same two files.
+            // The top two by score are computed first so an unchanged result set that still shows
+            // the panel returns before the list is cleared. That keeps the current selection, tags
+            // and tooltip state when a refresh brings the same two files.
             var bestItem1 = updateItems.OrderByDescending(r => r.Score).Take(BEST_ITEMS_COUNT).ToList();
-            if (bestItem1.Count > 1 && isItemsSame(bestItem1))
+            if (updateItems.Count() > BEST_ITEMS_COUNT && isItemsSame(bestItem1))
             {
                 return;
             }

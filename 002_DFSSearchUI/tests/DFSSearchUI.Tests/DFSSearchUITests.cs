@@ -83,6 +83,13 @@ public class DFSSearchUITests
     }
 
     [Fact]
+    public void ModifiedTimesAreUnixSecondsInEveryTimeZone()
+    {
+        // A file's LastWriteTime is local; one day after the epoch is 86400 wherever the machine is.
+        Assert.Equal(86400, DateTimeHelper.GetTimeStamp(new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc).ToLocalTime()));
+    }
+
+    [Fact]
     public void APadIsSearchedAsTheRemoteDevice()
     {
         NativeLog calls = new NativeLog("DFSSEARCHIPC_CALLS");

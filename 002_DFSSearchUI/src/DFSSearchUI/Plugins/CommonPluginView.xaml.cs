@@ -1853,8 +1853,8 @@ namespace DFSSearchUI.Plugins
             }
             foreach (var updateItem in updateItems)
             {
-                // Changes for paths under this prefix are ignored. The match is case-sensitive.
-                if (updateItem.FilePath.StartsWith("D:\\$RECYCLE.BIN\\"))
+                // Changes in the recycle bin of any drive are ignored, in any case.
+                if (updateItem.FilePath.IndexOf(":\\$RECYCLE.BIN\\", StringComparison.OrdinalIgnoreCase) == 1)
                 {
                     continue;
                 }
@@ -1914,15 +1914,15 @@ namespace DFSSearchUI.Plugins
             // not delete any item of viewd item but update item for viewd inode
             if (SearchRetView.Items.Count > 0 && currentSelectItem != null)
             {
-                // After all changes, the row with the saved DocId is reselected at its former
-                // position if ListviewHelper.isItemSame reports it differs.
+                // After all changes, the row with the saved DocId is reselected at its new position
+                // if ListviewHelper.isItemSame reports it differs.
                 var item = this.SearchRet.Where(x => x.DocId == currentSelectItem.DocId).FirstOrDefault();
                 if (item != null)
                 {
                     if (!ListviewHelper.isItemSame(item, currentSelectItem))
                     {
                         SearchRetView.SelectedItem = item;
-                        SearchRetView.SelectedIndex = currentSelectIndex;
+                        SearchRetView.SelectedIndex = SearchRetView.Items.IndexOf(item);
                     }
                 }
             }
@@ -1955,6 +1955,10 @@ namespace DFSSearchUI.Plugins
             // open mode
             int index = this.SelectIndex == -1 ? 0 : this.SelectIndex;
             comContext = SearchRetView.SelectedItem as CommonFileInfo;
+            if (comContext == null)
+            {
+                return;
+            }
             Process.Start("rundll32.exe", $"shell32.dll, OpenAs_RunDLL {comContext.FilePath}");
             DFSSearchPetalEngine.Infrastructure.Helper.HWDataReporter.ReportTypeShowAllActionTimes("open_type", "click", this.tableName, index.ToString());
         }
@@ -2374,8 +2378,8 @@ namespace DFSSearchUI.Plugins
         /// <param name="delItem">the item to be deleted</param>
         public void UpdateItems(CommonFileInfo delItem)
         {
-            // Removes a row by DocId after another view deleted the file. The selected position is
-            // kept, so the following row becomes selected.
+            // Removes a row by DocId after another view deleted the file. If that row was selected,
+            // its position is kept, so the following row becomes selected, or the new last row.
             var item = this.SearchRet.Where(x => x.DocId == delItem.DocId).FirstOrDefault();
 
             if (item == null)
@@ -2384,6 +2388,7 @@ namespace DFSSearchUI.Plugins
             }
 
             int index = SelectIndex;
+            bool isDeleteItemSelected = this.SearchRetView.SelectedItem == item;
             this.SearchRet.Remove(item);
             this.HitCount--;
             // An emptied list switches to the no-data state and sets no selection.
@@ -2393,7 +2398,10 @@ namespace DFSSearchUI.Plugins
                 return;
             }
 
-            this.SearchRetView.SelectedIndex = index;
+            if (isDeleteItemSelected)
+            {
+                this.SearchRetView.SelectedIndex = Math.Min(index, this.SearchRet.Count - 1);
+            }
         }
     }
 }

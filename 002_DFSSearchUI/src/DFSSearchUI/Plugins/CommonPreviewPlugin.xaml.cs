@@ -145,6 +145,8 @@ namespace DFSSearchUI.Plugins
             }
 
             SelectedItem = model as CommonFileInfo;
+            // A new selection has no preview to restore until its own preview is ready.
+            showPreviewWinodow = false;
 
             FileHelper.GetSelectedItemFileInfo(ref model, PluginName);
 
@@ -170,6 +172,8 @@ namespace DFSSearchUI.Plugins
                 TbFilePath.Text = null;
             }
 
+            // A preview still pending for the previous selection is cancelled.
+            previewWindowTimer?.Dispose();
             // Category 2, a nonzero CheckFileExist result, or no read access all end at the file
             // icon. No preview timer is started in these cases.
             if (Category == 2 || IPCTransport.CheckFileExist(SelectedItem.FilePath) != 0 || !IPCTransport.CheckFileReadAccess(SelectedItem.FilePath))
@@ -179,9 +183,9 @@ namespace DFSSearchUI.Plugins
             }
 
             InitPreview();
-            // Single-shot timer: 200 ms delay with period 0. Its callback runs on a thread-pool
-            // thread, so all UI work there goes through the dispatcher.
-            previewWindowTimer = new System.Threading.Timer(ShowPreviewCallBack, new AutoResetEvent(false), 200, 0);
+            // Single-shot timer: 200 ms delay with period 0 and no state. Its callback runs on a
+            // thread-pool thread, so all UI work there goes through the dispatcher.
+            previewWindowTimer = new System.Threading.Timer(ShowPreviewCallBack, null, 200, 0);
         }
 
         private void InitPreview()
@@ -205,7 +209,8 @@ namespace DFSSearchUI.Plugins
                         preview = null;
                         previewHwnd = IntPtr.Zero;
                     };
-                    previewHwnd = new WindowInteropHelper(preview).Handle;
+                    // The window is not shown yet, so its handle is created here.
+                    previewHwnd = new WindowInteropHelper(preview).EnsureHandle();
                     var ownerHWND = new WindowInteropHelper(Application.Current.MainWindow).Handle;
 
                     preview.Width = previewWindowContainer.ActualWidth;
@@ -273,6 +278,7 @@ namespace DFSSearchUI.Plugins
                         catch (Exception ex)
                         {
                             Logger.Error($"Prepare preview failed!");
+                            ShowFileIcon(SelectedItem);
                         }
                        
                         break;
@@ -368,9 +374,9 @@ namespace DFSSearchUI.Plugins
                             Application.Current.MainWindow.Focus();
                         }
 
-                        // Show() above was still needed. If the pane itself is collapsed, the host
-                        // window is kept hidden.
-                        if (this.Visibility == Visibility.Collapsed)
+                        // Show() above was still needed. If the pane itself is hidden or collapsed,
+                        // the host window is kept hidden.
+                        if (this.Visibility != Visibility.Visible)
                         {
                             preview.Visibility = Visibility.Hidden;
                         }
@@ -410,7 +416,7 @@ namespace DFSSearchUI.Plugins
                 // Cleared so that Show() does not bring back a host window that has nothing to
                 // display.
                 showPreviewWinodow = false;
-                if (preview != null && this.Visibility == Visibility.Collapsed)
+                if (preview != null && this.Visibility != Visibility.Visible)
                 {
                     preview.Visibility = Visibility.Hidden;
                 }

@@ -165,8 +165,8 @@ namespace DFSSearchUI.Plugins
         /// <param name="e"></param>
         private void ListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // The hit of a click is recorded in ItemMouseLeftButtonDown, not here.
             SelectionChanged?.Invoke(PluginName, listview.SelectedItem as CommonFileInfo);
-            RecordFileHitCount(listview.SelectedItem as CommonFileInfo);
         }
 
         private void ListViewItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -498,9 +498,13 @@ namespace DFSSearchUI.Plugins
         {
             var mainWindow = (MainWindow) Application.Current.MainWindow;
             if (mainWindow == null) return;
-            // Category only changes while the remote-device button is checked, and only to the PC
-            // or mobile value. Otherwise the last value is kept.
-            if (mainWindow.RbRemoteDevice.IsChecked == null || !(bool) mainWindow.RbRemoteDevice.IsChecked) return;
+            // Category is the local value while the remote-device button is unchecked, and while
+            // it is checked it changes only to the PC or mobile value.
+            if (mainWindow.RbRemoteDevice.IsChecked == null || !(bool) mainWindow.RbRemoteDevice.IsChecked)
+            {
+                Category = (int) SearchDeviceType.LOCAL;
+                return;
+            }
             var countTypeInt = (int) mainWindow.RbRemoteDevice.Tag;
             if (countTypeInt == (int) SearchDeviceType.REMOTE || countTypeInt == (int) SearchDeviceType.PAD)
             {
@@ -530,7 +534,7 @@ namespace DFSSearchUI.Plugins
                 {
                     Items.Insert(i, item as CommonFileInfo);
                     isInsert = true;
-                    return;
+                    break;
                 }
             }
 
@@ -541,13 +545,12 @@ namespace DFSSearchUI.Plugins
                 Items.Add(item as CommonFileInfo);
             }
 
-            // The insert branch above returns right away, so this step only runs when Items
-            // already held more than five items before the call. It copies the last shown item to
-            // the front of Cache but leaves it in Items; the trim at the end of UpdateItems
+            // An insert that pushes an item out of the five shown copies that item, now at index
+            // 5, to the front of Cache but leaves it in Items; the trim at the end of UpdateItems
             // removes it.
-            if (Items.Count() > 5)
+            if (isInsert && Items.Count() > 5)
             {
-                Cache.Insert(0, Items[Items.Count() - 1]);
+                Cache.Insert(0, Items[5]);
             }
         }
 
@@ -564,9 +567,9 @@ namespace DFSSearchUI.Plugins
             foreach (var item in updateItems)
             {
                 var itemInMatch = Items.Where(x => x.DocId == item.DocId).FirstOrDefault();
-                // Entries whose path starts with this recycle-bin prefix are skipped for both ADD
+                // Entries in the recycle bin of any drive, in any case, are skipped for both ADD
                 // and DELETE.
-                if (!item.FilePath.StartsWith("D:\\$RECYCLE.BIN\\"))
+                if (item.FilePath.IndexOf(":\\$RECYCLE.BIN\\", StringComparison.OrdinalIgnoreCase) != 1)
                 {
                     //增加时查看分数，按分数插入Items中
                     switch (item.UpdateStatus)
@@ -598,8 +601,8 @@ namespace DFSSearchUI.Plugins
                             {
                                 selectStatus = true;
                             }
-                            Items.Remove(itemInMatch);
-                            if (Cache.FirstOrDefault() != null)
+                            // Only a row that was shown and removed is replaced from Cache.
+                            if (Items.Remove(itemInMatch) && Cache.FirstOrDefault() != null)
                             {
                                 Items.Add(Cache.FirstOrDefault());
                                 Cache.Remove(Cache.FirstOrDefault());
@@ -636,7 +639,7 @@ namespace DFSSearchUI.Plugins
                 if (currentItem != null && !ListviewHelper.isItemSame(currentItem, currentSelectItem))
                 {
                     listview.SelectedItem = currentItem;
-                    listview.SelectedIndex = currentSelectIndex;
+                    listview.SelectedIndex = Items.IndexOf(currentItem);
                 }
             }
 

@@ -322,14 +322,22 @@ namespace DFSSearchUI.Utils
             // minutes after construction, not at once.
             Task.Run(async () =>    
             {
-                // The delay 30 * 60 * 1000 is 1,800,000 ms. An exception thrown from ReportAll
-                // ends this loop, and no later periodic report follows.
+                // The delay 30 * 60 * 1000 is 1,800,000 ms. An exception thrown from ReportAll is
+                // logged, and the next periodic report still follows.
                 while (true)
                 {
                     //30分钟上报一次
                     await Task.Delay(30 * 60 * 1000);
 
-                    ReportAll();
+                    try
+                    {
+                        ReportAll();
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error("ReportAll failed");
+                        Logger.Debug("ReportAll failed, ex.Message:" + ex.Message);
+                    }
                 }
             });
         }

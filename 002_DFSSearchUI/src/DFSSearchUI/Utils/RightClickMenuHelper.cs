@@ -327,8 +327,8 @@ namespace DFSSearchUI.Utils
 
         public static void OpenFileAsAdmin(ProcessStartInfo info)
         {
-            // This is the same object as info, not a copy, so the retry still carries the runas
-            // verb.
+            // This is the same object as info, not a copy; StartUnelevated clears its runas verb
+            // before the retry.
             ProcessStartInfo backUpInfo = info;
             try
             {
@@ -337,18 +337,35 @@ namespace DFSSearchUI.Utils
             }
             catch (Win32Exception win32Ex)
             {
-                // On a declined prompt nothing else is started; other Win32 failures retry once,
-                // and an exception there is not caught.
+                // On a declined prompt nothing else is started; other Win32 failures retry once
+                // unelevated.
                 if (win32Ex.NativeErrorCode != ERROR_CANCELLED)
                 {
-                    Process.Start(info);
+                    StartUnelevated(info);
                 }
             }
             catch (Exception ex)
             {
-                Process.Start(backUpInfo);
+                StartUnelevated(backUpInfo);
                 Logger.Error("OpenFileAsAdmin crashed");
                 Logger.Debug("OpenFileAsAdmin failed, ex.Message:" + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The fallback start without the runas verb; its failure is logged, not thrown.
+        /// </summary>
+        private static void StartUnelevated(ProcessStartInfo info)
+        {
+            try
+            {
+                info.Verb = string.Empty;
+                Process.Start(info);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error("StartUnelevated crashed");
+                Logger.Debug("StartUnelevated failed, ex.Message:" + ex.Message);
             }
         }
 
@@ -411,7 +428,7 @@ namespace DFSSearchUI.Utils
                         FileName = filePath,
                         WorkingDirectory = Directory.GetParent(filePath).FullName
                     };
-                    Process.Start(info);
+                    StartUnelevated(info);
                 }
             }
             catch (Exception ex)
@@ -421,7 +438,7 @@ namespace DFSSearchUI.Utils
                     FileName = filePath,
                     WorkingDirectory = Directory.GetParent(filePath).FullName
                 };
-                Process.Start(info1);
+                StartUnelevated(info1);
                 Logger.Error("OpenFileAsAdmin crashed");
                 Logger.Debug("OpenFileAsAdmin failed, ex.Message:" + ex.Message);
             }
@@ -647,9 +664,8 @@ namespace DFSSearchUI.Utils
                 path1 = path.Remove(index);
             }
 
-            // The colon index comes from the untrimmed string; with no colon, IndexOf gives -1 and
-            // the whole string is kept.
-            path1 = path1.Substring(path.IndexOf(':') + 1);
+            // With no colon before the comma, IndexOf gives -1 and the whole string is kept.
+            path1 = path1.Substring(path1.IndexOf(':') + 1);
             return path1;
         }
     }

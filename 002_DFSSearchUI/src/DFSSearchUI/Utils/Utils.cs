@@ -342,10 +342,10 @@ namespace DFSSearchUI.Utils
 
         public static int GetTimeStamp(DateTime dt)
         {
-            // The epoch here is 08:00 with no time zone, so a local time in UTC+8 maps to Unix
-            // seconds. Convert.ToInt32 throws OverflowException once the span exceeds int.MaxValue
-            // seconds.
-            DateTime start = new DateTime(1970, 1, 1, 8, 0, 0);
+            // The epoch in local time, as ConvertTime takes it, so a local time maps to Unix
+            // seconds in every time zone. Convert.ToInt32 throws OverflowException once the span
+            // exceeds int.MaxValue seconds.
+            DateTime start = System.TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
             int timeStamp = Convert.ToInt32((dt - start).TotalSeconds);
             return timeStamp;
         }

@@ -87,7 +87,8 @@ namespace DFSSearchUI.Controls.PreviewHost
                 if (application != null && application.Documents.Count == 0)
                 {
                     //close according to application.documents count
-                    application.NormalTemplate.Saved = false;
+                    // Marked saved, so quitting neither writes the Normal template nor asks to.
+                    application.NormalTemplate.Saved = true;
                     application.Quit(SaveChanges: false);
                     isCloseSuccess = true;
                 }
