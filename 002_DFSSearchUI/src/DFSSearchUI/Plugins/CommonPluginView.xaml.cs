@@ -1845,11 +1845,9 @@ namespace DFSSearchUI.Plugins
         {
             // The selection is captured first so it can be restored by DocId after the changes.
             BaseFileInfo currentSelectItem = null;
-            int currentSelectIndex = -1;
             if (SearchRetView.SelectedItem != null)
             {
                 currentSelectItem = SearchRetView.SelectedItem as BaseFileInfo;
-                currentSelectIndex = SearchRetView.SelectedIndex;
             }
             foreach (var updateItem in updateItems)
             {

@@ -557,11 +557,9 @@ namespace DFSSearchUI.Plugins
         public void UpdateItems(IEnumerable<BaseFileInfo> updateItems)
         {
             BaseFileInfo currentSelectItem = null;
-            int currentSelectIndex = -1;
             if (listview.SelectedItem != null)
             {
                 currentSelectItem = listview.SelectedItem as BaseFileInfo;
-                currentSelectIndex = listview.SelectedIndex;
             }
 
             foreach (var item in updateItems)
