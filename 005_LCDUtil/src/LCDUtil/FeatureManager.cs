@@ -30,9 +30,9 @@ namespace LCDUtil
         /// Starts at 0 and can be set by both the embedded table and the update file; the update
         /// file, once read, wins.
         /// </summary>
-        private static int iccFileUpdatedFalg = 0;
+        private static int iccFileUpdatedFlag = 0;
 
-        private static bool isSupportEyePortect = false;
+        private static bool isSupportEyeProtect = false;
         private static List<EyeProtectInfo> eyeProtectList = new List<EyeProtectInfo>();
 
         private static bool isSupportWhitePoint = false;
@@ -52,7 +52,7 @@ namespace LCDUtil
         /// Maps an element name to its handler; element names with no entry are skipped silently.
         /// </summary>
         private static Dictionary<string, ParseXmlNode> parseXmlDict = new Dictionary<string, ParseXmlNode>();
-        private static bool isParseXmlDircInit = false;
+        private static bool isParseXmlDictInit = false;
 
         [DllImport("SetColorDll.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern void GetDeviceType([Out,
@@ -79,12 +79,12 @@ namespace LCDUtil
             {
                 Logger.LoggerError("InitParseXmlDictImpl Exception:" + ex.Message);
             }
-            isParseXmlDircInit = true;
+            isParseXmlDictInit = true;
         }
 
         private static void InitParseXmlDict()
         {
-            if (isParseXmlDircInit)
+            if (isParseXmlDictInit)
             {
                 return;
             }
@@ -100,7 +100,7 @@ namespace LCDUtil
         {
             isIccUpdateFlagInit = false;
             isInitDeviceInfo = false;
-            isSupportEyePortect = false;
+            isSupportEyeProtect = false;
             eyeProtectList.Clear();
             isSupportWhitePoint = false;
             isSupportColorField = false;
@@ -109,7 +109,7 @@ namespace LCDUtil
             isSupportNaturalColor = false;
             isSupportEsd = false;
             parseXmlDict.Clear();
-            isParseXmlDircInit = false;
+            isParseXmlDictInit = false;
         }
 
         public static string GetIccDestPath()
@@ -130,7 +130,7 @@ namespace LCDUtil
             {
                 InitIccUpdateFlag(iccUpdateXml);
             }
-            return iccFileUpdatedFalg;
+            return iccFileUpdatedFlag;
         }
 
         private static void InitIccUpdateFlag(string filePath)
@@ -162,7 +162,7 @@ namespace LCDUtil
                 }
                 else
                 {
-                    iccFileUpdatedFalg = Int32.Parse(iccUpdateNode.InnerText.ToString());
+                    iccFileUpdatedFlag = Int32.Parse(iccUpdateNode.InnerText.ToString());
                 }
             }
             catch (Exception ex)
@@ -214,7 +214,7 @@ namespace LCDUtil
             }
             doc.Save(iccUpdateXml);
             // The cache is updated only after a successful save.
-            iccFileUpdatedFalg = iccUpdateFlag;
+            iccFileUpdatedFlag = iccUpdateFlag;
             return true;
         }
 
@@ -224,7 +224,7 @@ namespace LCDUtil
             {
                 InitDeviceInfo();
             }
-            return isSupportEyePortect;
+            return isSupportEyeProtect;
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace LCDUtil
             {
                 InitDeviceInfo();
             }
-            if (!isSupportEyePortect)
+            if (!isSupportEyeProtect)
             {
                 return false;
             }
@@ -341,7 +341,7 @@ namespace LCDUtil
                 }
                 eyeProtectList.Add(info);
             }
-            isSupportEyePortect = true;
+            isSupportEyeProtect = true;
         }
 
         private static void ParseWhitePointInfo(XmlNode whitePointNode)
@@ -451,7 +451,7 @@ namespace LCDUtil
                     {
                         // The table's flag is only a default: it never replaces the one read
                         // from the update file.
-                        iccFileUpdatedFalg = Int32.Parse(iccUpdateNode.InnerText.ToString());
+                        iccFileUpdatedFlag = Int32.Parse(iccUpdateNode.InnerText.ToString());
                     }
                     // Buffer of 1024 characters is what the native call can write into.
                     StringBuilder typeName = new StringBuilder(1024);
