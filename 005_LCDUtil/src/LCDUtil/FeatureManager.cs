@@ -162,7 +162,7 @@ namespace LCDUtil
                 }
                 else
                 {
-                    iccFileUpdatedFlag = Int32.Parse(iccUpdateNode.InnerText.ToString());
+                    iccFileUpdatedFlag = Int32.Parse(iccUpdateNode.InnerText);
                 }
             }
             catch (Exception ex)
@@ -366,7 +366,7 @@ namespace LCDUtil
             for (int i = 0; i < nodelist.Count; i++)
             {
                 ColorFieldInfo info = new ColorFieldInfo();
-                String mode = nodelist[i].Attributes["mode"].InnerText.ToString();
+                String mode = nodelist[i].Attributes["mode"].InnerText;
                 if(mode.Equals("sRGB"))
                 {
                     info.mode = ColorFieldMode.SRGB_MODE;
@@ -444,14 +444,14 @@ namespace LCDUtil
                     XmlNode iccDestPathNode = collectionNode.SelectSingleNode(".//iccDestPath");
                     if (iccDestPathNode != null)
                     {
-                        iccDestPath = iccDestPathNode.InnerText.ToString();
+                        iccDestPath = iccDestPathNode.InnerText;
                     }
                     XmlNode iccUpdateNode = collectionNode.SelectSingleNode(".//isIccFileUpdated");
                     if (iccUpdateNode != null && !isIccUpdateFlagInit)
                     {
                         // The table's flag is only a default: it never replaces the one read
                         // from the update file.
-                        iccFileUpdatedFlag = Int32.Parse(iccUpdateNode.InnerText.ToString());
+                        iccFileUpdatedFlag = Int32.Parse(iccUpdateNode.InnerText);
                     }
                     // Buffer of 1024 characters is what the native call can write into.
                     StringBuilder typeName = new StringBuilder(1024);
