@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using LCDUtil;
+using LCDUtil.constant;
 
 namespace LCDAssistant
 {
@@ -20,7 +21,7 @@ namespace LCDAssistant
 
             // Only the first argument is read, compared ignoring case and surrounding whitespace.
             string arg = args[0].ToLower().Trim();
-            if ("lcd_monitor_mode#0".Equals(arg))
+            if (ArgsConstant.MonitorMode.Equals(arg))
             {
                 // With fewer than two physical monitors there is nothing to extend, so the call is
                 // skipped.
