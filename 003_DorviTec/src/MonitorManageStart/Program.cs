@@ -70,7 +70,7 @@ namespace MonitorManageStart
                 CPPDLL.RegisterCrashHandler(false, false, 1);
                 StopLogger();
 
-                new SetMouseRightMenuName().MofifyMouseRightMenuName();
+                new SetMouseRightMenuName().ModifyMouseRightMenuName();
                 SetColorTemperatureForNvidia();
                 SetColorDll();
             }
@@ -155,23 +155,23 @@ namespace MonitorManageStart
                     return;
                 }
 
-                DISPLAY_TYPE DISPLAY_TYPE = DisplayQuery.GetDisplayType();
-                if (DISPLAY_TYPE == DISPLAY_TYPE.DISPLAY_DEVICE_NormalIntel)
+                DISPLAY_TYPE displayType = DisplayQuery.GetDisplayType();
+                if (displayType == DISPLAY_TYPE.DISPLAY_DEVICE_NormalIntel)
                 {
-                    int currnetTemperature = int.Parse(Read("TEMPERATURE", "CurrentTemperatureSlider", "", strIniFilePath));
+                    int currentTemperature = int.Parse(Read("TEMPERATURE", "CurrentTemperatureSlider", "", strIniFilePath));
 
                     if (int.Parse(Read("EYEPROTECT", "IsEnableEyeProtect", "", strIniFilePath)) == 0)
                     {
-                        SetTemperature(ChangePositionToColorTemp(currnetTemperature), 0);
-                        SetColorAdjust(ChangePositionToColorTemp(currnetTemperature), 0);
+                        SetTemperature(ChangePositionToColorTemp(currentTemperature), 0);
+                        SetColorAdjust(ChangePositionToColorTemp(currentTemperature), 0);
                     }
                     else
                     {
-                        SetTemperature(ChangePositionToColorTemp(currnetTemperature), 255);
-                        SetColorAdjust(ChangePositionToColorTemp(currnetTemperature), 255);
+                        SetTemperature(ChangePositionToColorTemp(currentTemperature), 255);
+                        SetColorAdjust(ChangePositionToColorTemp(currentTemperature), 255);
                     }
                 }
-                else if (DISPLAY_TYPE == DISPLAY_TYPE.DISPLAY_DEVICE_AMD)
+                else if (displayType == DISPLAY_TYPE.DISPLAY_DEVICE_AMD)
                 {
                     SetColorForAmdNew(strIniFilePath);
                 }
@@ -394,7 +394,7 @@ namespace MonitorManageStart
 
         public class SetMouseRightMenuName
         {
-            public void MofifyMouseRightMenuName()
+            public void ModifyMouseRightMenuName()
             {
                 string filePath = ConfigurationManager.AppSettings["StartUri"] + "\\Language.xml";
                 if (!File.Exists(filePath))
