@@ -403,7 +403,7 @@ namespace MonitorManageStart
                 }
                 // The locale result is not used here. The call is made for its side effect of
                 // writing language.txt.
-                string language = GetCurrentLanguage();
+                GetCurrentLanguage();
             }
 
             /// <summary>
@@ -431,15 +431,13 @@ namespace MonitorManageStart
                     {
                         File.WriteAllText(filePath, language);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        var s = ex.Message;
                     }
                 }
                 else
                 {
-                    var hkcScontrol = Microsoft.Win32.Registry.CurrentUser;
-                    var controlKey2 = hkcScontrol.OpenSubKey(@"Control Panel\International", true);
+                    var controlKey2 = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Control Panel\International", true);
                     try
                     {
                         if (controlKey2 != null)
@@ -453,9 +451,8 @@ namespace MonitorManageStart
                             File.WriteAllText(filePath, "en-US");
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        var s = ex.Message;
                     }
                     controlKey2?.Close();
                 }
