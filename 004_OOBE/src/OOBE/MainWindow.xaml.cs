@@ -30,7 +30,7 @@ namespace OOBE
         [DllImport("user32.dll", EntryPoint = "GetDC")]
         private static extern IntPtr GetDC(IntPtr ptr);
         [DllImport("user32.dll", EntryPoint = "GetDesktopWindow", CharSet = CharSet.Auto, SetLastError = true)]
-        private static extern IntPtr GetDesktopwindow();
+        private static extern IntPtr GetDesktopWindow();
         [DllImport("gdi32.dll")]
         private static extern Int32 GetDeviceCaps(IntPtr hdc, Int32 nIndex);
         [DllImport("user32.dll", EntryPoint = "ReleaseDC")]
@@ -81,8 +81,8 @@ namespace OOBE
             }
             if (currentLang =="ar-SA")
             {
-                this.DataContext = arDirectoin;
-                arDirectoin.isRightToLeft = FlowDirection.RightToLeft;
+                this.DataContext = arDirection;
+                arDirection.isRightToLeft = FlowDirection.RightToLeft;
             }
             
             // The openonce flag is written before the user chooses anything. Once it is stored, a
@@ -130,7 +130,7 @@ namespace OOBE
         /// </summary>
         public static bool IsWindowsVisible()
         {         
-            IntPtr handle = GetDesktopwindow();
+            IntPtr handle = GetDesktopWindow();
             bool isDisplay = false;
             if (handle != IntPtr.Zero)
             {
@@ -140,7 +140,7 @@ namespace OOBE
             return isDisplay;
         }
 
-        private ChangeDirection arDirectoin = new ChangeDirection();
+        private ChangeDirection arDirection = new ChangeDirection();
 
         void WindowLoaded(object sender, RoutedEventArgs e)
         {
