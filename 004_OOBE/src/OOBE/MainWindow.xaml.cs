@@ -135,7 +135,7 @@ namespace OOBE
             if (handle != IntPtr.Zero)
             {
                 uint windowLong = GetWindowLong(handle, GWL_STYLE);
-                isDisplay = (windowLong & WS_DISABLED) != WS_DISABLED ? true : false;
+                isDisplay = (windowLong & WS_DISABLED) != WS_DISABLED;
             }
             return isDisplay;
         }
