@@ -24,7 +24,7 @@ namespace OOBE
             Agree,
             Disagree
         };
-        public Choose Agree { get; set; } = Choose.None;
+        public Choose Choice { get; set; } = Choose.None;
 
         public ConfirmWnd()
         {
@@ -54,7 +54,7 @@ namespace OOBE
 
         private void btnOOBEDisagreeMouseLeftButtonUp(object sender, RoutedEventArgs e)
         {
-            Agree = Choose.Disagree;
+            Choice = Choose.Disagree;
             Close();
         }
 
@@ -73,7 +73,7 @@ namespace OOBE
 
         private void btnOOBEAgreeMouseLeftButtonUp(object sender, RoutedEventArgs e)
         {
-            Agree = Choose.Agree;
+            Choice = Choose.Agree;
             Close();
         }
     }

@@ -209,7 +209,7 @@ namespace OOBE
             confirmWnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             // A choice of None, from the dialog's close button, leaves this window open.
             confirmWnd.ShowDialog();
-            if (ConfirmWnd.Choose.Agree == confirmWnd.Agree)
+            if (ConfirmWnd.Choose.Agree == confirmWnd.Choice)
             {
                 if (isSupport)
                 {
@@ -221,7 +221,7 @@ namespace OOBE
                 }
                 CloseWnd();
             }
-            else if (ConfirmWnd.Choose.Disagree == confirmWnd.Agree)
+            else if (ConfirmWnd.Choose.Disagree == confirmWnd.Choice)
             {
                 CloseWnd();
             }
