@@ -98,12 +98,12 @@ namespace OobeMain.Common
             // Runs even when the block above was skipped and creates the root if needed, so the
             // flags are written either way. When the root existed they are written twice with the
             // same values.
-            RegistryKey keyCU = retKey.CreateSubKey("SOFTWARE\\PCManager");
-            RegistryKey HWKeyCU = keyCU.CreateSubKey("setting");
-            HWKeyCU.SetValue("selfupdate", KeyValue, RegistryValueKind.DWord);
-            HWKeyCU.SetValue("checkupdate", KeyValue, RegistryValueKind.DWord);
-            HWKeyCU.Close();
-            keyCU.Close();
+            RegistryKey pcManagerKey = retKey.CreateSubKey("SOFTWARE\\PCManager");
+            RegistryKey settingKey = pcManagerKey.CreateSubKey("setting");
+            settingKey.SetValue("selfupdate", KeyValue, RegistryValueKind.DWord);
+            settingKey.SetValue("checkupdate", KeyValue, RegistryValueKind.DWord);
+            settingKey.Close();
+            pcManagerKey.Close();
             retKey.Close();
         }
 
@@ -123,13 +123,13 @@ namespace OobeMain.Common
                 SOFTOOBEKey.SetValue("SQGData", KeyValue, RegistryValueKind.DWord);
                 SOFTOOBEKey.Close();
             }
-            RegistryKey keyCU = retKey.CreateSubKey("SOFTWARE\\PCManager");
-            RegistryKey HWKeyCU = keyCU.CreateSubKey("setting");
-            HWKeyCU.SetValue("selfupdate", KeyValue, RegistryValueKind.DWord);
-            HWKeyCU.SetValue("checkupdate", KeyValue, RegistryValueKind.DWord);
-            HWKeyCU.SetValue("SQGData", KeyValue, RegistryValueKind.DWord);
-            HWKeyCU.Close();
-            keyCU.Close();
+            RegistryKey pcManagerKey = retKey.CreateSubKey("SOFTWARE\\PCManager");
+            RegistryKey settingKey = pcManagerKey.CreateSubKey("setting");
+            settingKey.SetValue("selfupdate", KeyValue, RegistryValueKind.DWord);
+            settingKey.SetValue("checkupdate", KeyValue, RegistryValueKind.DWord);
+            settingKey.SetValue("SQGData", KeyValue, RegistryValueKind.DWord);
+            settingKey.Close();
+            pcManagerKey.Close();
             retKey.Close();
         }
 
@@ -242,8 +242,8 @@ namespace OobeMain.Common
                     // The prefix is the text before the first '-', e.g. "Kepler-W19" gives
                     // "Kepler", which is on the list, so the result is false. Split always yields
                     // at least one element, so index 0 exists.
-                    string[] upperKeyValue = keyValue.Split('-');
-                    if (upperKeyValue[0].Equals(""))
+                    string[] keyValueParts = keyValue.Split('-');
+                    if (keyValueParts[0].Equals(""))
                     {
                         return false;
                     }
@@ -251,7 +251,7 @@ namespace OobeMain.Common
                     {
                         for (int i = 0; i < vers.Length; ++i)
                         {
-                            if (vers[i].Equals(upperKeyValue[0]))
+                            if (vers[i].Equals(keyValueParts[0]))
                             {
                                 return false;
                             }
@@ -292,8 +292,8 @@ namespace OobeMain.Common
                     string innerText = productNode.InnerText;
                     // Only the first non-blank token is used, so the list must be one run with no
                     // spaces or line breaks inside, e.g. "A;B;C;".
-                    string[] nextFewStringArray = innerText.Split(new char[3] { '\r', '\n', ' ' });
-                    foreach (string one in nextFewStringArray)
+                    string[] tokens = innerText.Split(new char[3] { '\r', '\n', ' ' });
+                    foreach (string one in tokens)
                     {
                         if (!string.IsNullOrEmpty(one))
                         {
@@ -328,8 +328,8 @@ namespace OobeMain.Common
                 {
                     keyValue = VersionBios();
                 }
-                string[] upperKeyValue = keyValue.Split('-');
-                if (upperKeyValue[0].Equals(""))
+                string[] keyValueParts = keyValue.Split('-');
+                if (keyValueParts[0].Equals(""))
                 {
                     return false;
                 }
@@ -340,7 +340,7 @@ namespace OobeMain.Common
                     for (int i = 0; i < productFeatureVers.Length-1; ++i)
                     {
                         // Case-insensitive here, unlike VersionSupport.
-                        if (productFeatureVers[i].Equals(upperKeyValue[0], StringComparison.OrdinalIgnoreCase))
+                        if (productFeatureVers[i].Equals(keyValueParts[0], StringComparison.OrdinalIgnoreCase))
                         {
                             return false;
                         }
