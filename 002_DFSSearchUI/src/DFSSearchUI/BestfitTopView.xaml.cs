@@ -678,23 +678,23 @@ namespace DFSSearchUI
             try
             {
                 if (updateItems.FirstOrDefault().Type == PluginType.RemoteFiles
-                    && updateItems.FirstOrDefault().FileName.Equals(Items[0].FileName, StringComparison.CurrentCultureIgnoreCase)
-                    && updateItems.LastOrDefault().FilePath.Equals(Items[1].FilePath, StringComparison.CurrentCultureIgnoreCase)
-                    && updateItems.LastOrDefault().FileName.Equals(Items[1].FileName, StringComparison.CurrentCultureIgnoreCase))
+                    && updateItems.FirstOrDefault().FileName.Equals(Items[FIRST_ITEM_POS].FileName, StringComparison.CurrentCultureIgnoreCase)
+                    && updateItems.LastOrDefault().FilePath.Equals(Items[SECOND_ITEM_POS].FilePath, StringComparison.CurrentCultureIgnoreCase)
+                    && updateItems.LastOrDefault().FileName.Equals(Items[SECOND_ITEM_POS].FileName, StringComparison.CurrentCultureIgnoreCase))
                 {
                     return true;
                 }
                 else if (updateItems.LastOrDefault().Type == PluginType.RemoteFiles
-                    && updateItems.LastOrDefault().FileName.Equals(Items[1].FileName, StringComparison.CurrentCultureIgnoreCase)
-                    && updateItems.FirstOrDefault().FilePath.Equals(Items[0].FilePath, StringComparison.CurrentCultureIgnoreCase)
-                    && updateItems.FirstOrDefault().FileName.Equals(Items[0].FileName, StringComparison.CurrentCultureIgnoreCase))
+                    && updateItems.LastOrDefault().FileName.Equals(Items[SECOND_ITEM_POS].FileName, StringComparison.CurrentCultureIgnoreCase)
+                    && updateItems.FirstOrDefault().FilePath.Equals(Items[FIRST_ITEM_POS].FilePath, StringComparison.CurrentCultureIgnoreCase)
+                    && updateItems.FirstOrDefault().FileName.Equals(Items[FIRST_ITEM_POS].FileName, StringComparison.CurrentCultureIgnoreCase))
                 {
                     return true;
                 }
-                else if (updateItems.FirstOrDefault().FilePath.Equals(Items[0].FilePath, StringComparison.CurrentCultureIgnoreCase)
-                && updateItems.FirstOrDefault().FileName.Equals(Items[0].FileName, StringComparison.CurrentCultureIgnoreCase)
-                && updateItems.LastOrDefault().FilePath.Equals(Items[1].FilePath, StringComparison.CurrentCultureIgnoreCase)
-                && updateItems.LastOrDefault().FileName.Equals(Items[1].FileName, StringComparison.CurrentCultureIgnoreCase))
+                else if (updateItems.FirstOrDefault().FilePath.Equals(Items[FIRST_ITEM_POS].FilePath, StringComparison.CurrentCultureIgnoreCase)
+                && updateItems.FirstOrDefault().FileName.Equals(Items[FIRST_ITEM_POS].FileName, StringComparison.CurrentCultureIgnoreCase)
+                && updateItems.LastOrDefault().FilePath.Equals(Items[SECOND_ITEM_POS].FilePath, StringComparison.CurrentCultureIgnoreCase)
+                && updateItems.LastOrDefault().FileName.Equals(Items[SECOND_ITEM_POS].FileName, StringComparison.CurrentCultureIgnoreCase))
                 {
                     return true;
                 }
@@ -743,11 +743,11 @@ namespace DFSSearchUI
                 // On a tied top score the pair is reordered by PluginType value, so the lower enum
                 // value comes first. A tie between the second and third results is not handled
                 // here; Take has already chosen one.
-                if (bestItems[0].Score == bestItems[1].Score)
+                if (bestItems[FIRST_ITEM_POS].Score == bestItems[SECOND_ITEM_POS].Score)
                 {
                     bestItems = bestItems.OrderBy(r => r.Type).ToList();
-                    DFSSearchUI.Utils.Logger.Debug(String.Format("Update Bestfit Score is same, item 0 score:{0}, ", bestItems[0].Score) +
-                       String.Format("title:{0}; item 1 score:{1}, ", bestItems[0].FileName, bestItems[1].Score) + "title:" +  bestItems[1].FileName);
+                    DFSSearchUI.Utils.Logger.Debug(String.Format("Update Bestfit Score is same, item 0 score:{0}, ", bestItems[FIRST_ITEM_POS].Score) +
+                       String.Format("title:{0}; item 1 score:{1}, ", bestItems[FIRST_ITEM_POS].FileName, bestItems[SECOND_ITEM_POS].Score) + "title:" +  bestItems[SECOND_ITEM_POS].FileName);
                 }
 
 
