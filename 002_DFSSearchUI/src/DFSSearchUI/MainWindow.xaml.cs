@@ -244,7 +244,7 @@ namespace DFSSearchUI
                 else
                 {
                     info.DeviceType = PluginDeviceType.PluginDeviceRemote;
-                    if (CommonTool.pattarn.IsMatch(info.FilePath))
+                    if (CommonTool.pattern.IsMatch(info.FilePath))
                     {
                         info.TagVisibility = Visibility.Collapsed;
                     }

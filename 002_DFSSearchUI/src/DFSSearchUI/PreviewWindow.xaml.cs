@@ -13,7 +13,7 @@ namespace DFSSearchUI
     /// </summary>
     public partial class PreviewWindow : Window
     {
-        public bool IsPreviewAvalible = false;
+        public bool IsPreviewAvailable = false;
         private WindowInteropHelper interop;
         private int DOC_CATEGORY = 1;
 

@@ -1328,10 +1328,10 @@ namespace DFSSearchUI.Plugins
                 {
                     cfi.DeviceType = PluginDeviceType.PluginDeviceRemote;
 
-                    // Remote rows whose path matches CommonTool.pattarn stay in the list but are
+                    // Remote rows whose path matches CommonTool.pattern stay in the list but are
                     // collapsed through the TagVisibility binding. delCount counts them for the
                     // caller.
-                    if (CommonTool.pattarn.IsMatch(cfi.FilePath))
+                    if (CommonTool.pattern.IsMatch(cfi.FilePath))
                     {
                         Logger.Debug("file path is : " + cfi.FilePath + "need Visibility.Collapsed");
                         cfi.TagVisibility = Visibility.Collapsed;
@@ -1511,8 +1511,8 @@ namespace DFSSearchUI.Plugins
                 if (sender != null && sender is ListViewItem)
                 {
                     // Distance from drag start point to current position
-                    var currentPostion = e.GetPosition((sender as ListViewItem));
-                    var distance = Helper.GetDistance(this.startPoint, currentPostion);
+                    var currentPosition = e.GetPosition((sender as ListViewItem));
+                    var distance = Helper.GetDistance(this.startPoint, currentPosition);
 
                     // Start drag and drop
                     if (e.LeftButton == MouseButtonState.Pressed && sender != null && this.isDragAndDropPressed)

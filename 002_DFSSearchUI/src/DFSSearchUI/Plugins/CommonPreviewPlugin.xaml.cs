@@ -25,7 +25,7 @@ namespace DFSSearchUI.Plugins
     public partial class CommonPreviewPlugin : UserControl, IPreviewView, INotifyPropertyChanged
     {
         private PreviewWindow preview;
-        private bool showPreviewWinodow;
+        private bool showPreviewWindow;
         private System.Threading.Timer previewWindowTimer;
         private CancellationTokenSource previewSource;
         private IntPtr previewHwnd = IntPtr.Zero;
@@ -146,7 +146,7 @@ namespace DFSSearchUI.Plugins
 
             SelectedItem = model as CommonFileInfo;
             // A new selection has no preview to restore until its own preview is ready.
-            showPreviewWinodow = false;
+            showPreviewWindow = false;
 
             FileHelper.GetSelectedItemFileInfo(ref model, PluginName);
 
@@ -336,7 +336,7 @@ namespace DFSSearchUI.Plugins
             // stale preview, thumbnail or text.
             this.Visibility = Visibility.Visible;
             IsPreviewVisible = true;
-            showPreviewWinodow = false;
+            showPreviewWindow = false;
             SelectedItem = null;
             TbFileTime.Text = string.Empty;
             TbFilePath.Text = string.Empty;
@@ -362,7 +362,7 @@ namespace DFSSearchUI.Plugins
                     var flag = preview.DoPreview();
                     if (flag)
                     {
-                        showPreviewWinodow = true;
+                        showPreviewWindow = true;
                         preview.Show();
 
                         var foregroundWindow = GetForegroundWindow();
@@ -415,7 +415,7 @@ namespace DFSSearchUI.Plugins
                 ShowFileIcon(new CommonFileInfo() { FilePath = filePath, FileType = FileTypeEnum.Doc });
                 // Cleared so that Show() does not bring back a host window that has nothing to
                 // display.
-                showPreviewWinodow = false;
+                showPreviewWindow = false;
                 if (preview != null && this.Visibility != Visibility.Visible)
                 {
                     preview.Visibility = Visibility.Hidden;
@@ -566,7 +566,7 @@ namespace DFSSearchUI.Plugins
             IsPreviewVisible = true;
             // The host window is shown again only if a preview was showing when the pane was
             // hidden.
-            if (showPreviewWinodow)
+            if (showPreviewWindow)
             {
                 preview?.Show();
             }
@@ -583,7 +583,7 @@ namespace DFSSearchUI.Plugins
             // Remembers that the host window was visible, so Show() can restore it.
             if (preview != null && preview.Visibility == Visibility.Visible)
             {
-                showPreviewWinodow = true;
+                showPreviewWindow = true;
             }
 
             preview?.Hide();

@@ -23,7 +23,7 @@ namespace DFSSearchUI.Utils
             foreach (T item in lv.Items)
             {
                 var container = lv.ItemContainerGenerator.ContainerFromItem(item) as FrameworkElement;
-                bool isVisible = ListViewExtensions.IsVisibileToUser(container, scrollViewer);
+                bool isVisible = ListViewExtensions.IsVisibleToUser(container, scrollViewer);
                 if (isVisible)
                 {
                     firstVisibleItem = item;
@@ -56,7 +56,7 @@ namespace DFSSearchUI.Utils
             for (int i = indexFirst + 1; i < lv.Items.Count; i++)
             {
                 var container = lv.ItemContainerGenerator.ContainerFromItem(lv.Items[i]) as FrameworkElement;
-                bool isVisible = ListViewExtensions.IsVisibileToUser(container, scrollViewer);
+                bool isVisible = ListViewExtensions.IsVisibleToUser(container, scrollViewer);
                 if (!isVisible)
                 {
                     lastVisibleItem = (T)lv.Items[i - 1];
@@ -78,7 +78,7 @@ namespace DFSSearchUI.Utils
         /// Tests overlap of the element's bounds with the container's own rectangle; partial
         /// overlap counts unless isTotallyVisible is set.
         /// </summary>
-        public static bool IsVisibileToUser(FrameworkElement element, FrameworkElement container, bool isTotallyVisible = false)
+        public static bool IsVisibleToUser(FrameworkElement element, FrameworkElement container, bool isTotallyVisible = false)
         {
             if (element == null || container == null)
             {

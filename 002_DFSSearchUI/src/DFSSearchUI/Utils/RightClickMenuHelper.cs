@@ -535,7 +535,7 @@ namespace DFSSearchUI.Utils
             }
             else if (programInfo.ProgramType == ProgramType.ProgramTypeEnum.ProgramTypeUWPs)
             {
-                OpenFloderUWP(programInfo.FilePath);
+                OpenFolderUWP(programInfo.FilePath);
             }
             else
             {
@@ -593,7 +593,7 @@ namespace DFSSearchUI.Utils
             }
         }
 
-        public static void OpenFloderUWP(string filePath)
+        public static void OpenFolderUWP(string filePath)
         {
             try
             {
@@ -606,8 +606,8 @@ namespace DFSSearchUI.Utils
             }
             catch (Exception ex)
             {
-                Logger.Error("OpenFloderUWP crashed");
-                Logger.Debug("OpenFloderUWP failed, ex.Message:" + ex.Message);
+                Logger.Error("OpenFolderUWP crashed");
+                Logger.Debug("OpenFolderUWP failed, ex.Message:" + ex.Message);
             }
         }
 

@@ -95,7 +95,7 @@ namespace DFSSearchUI.Utils
 
             // These characters are rejected in both names and paths, so a ':' left after the drive
             // letter fails here.
-            string InvaildStr = "/<>|:*?";
+            string InvalidStr = "/<>|:*?";
             Logger.Debug("**** Begin to filter speacial char " + filepath);
             // Backslash and ".." are rejected only for bare file names. Paths keep their
             // separators.
@@ -120,7 +120,7 @@ namespace DFSSearchUI.Utils
                 Logger.Debug("**** filpath contain speacial string: \" ");
                 return false;
             }
-            foreach (char x in InvaildStr)
+            foreach (char x in InvalidStr)
             {
                 if (filepath.Contains(x))
                 {
@@ -265,7 +265,7 @@ namespace DFSSearchUI.Utils
         /// Matches a drive, one folder of ASCII letters, digits or CJK characters, then "\Android".
         /// The trailing \\* allows zero or more backslashes, so anything may follow.
         /// </summary>
-        public static Regex pattarn =   new Regex(@"^[A-Za-z]:\\[A-Za-z0-9\u4e00-\u9fa5]+\\Android\\*");
+        public static Regex pattern =   new Regex(@"^[A-Za-z]:\\[A-Za-z0-9\u4e00-\u9fa5]+\\Android\\*");
 
         public static CommonFileInfo ConvertPtr2FileInfo(IntPtr ptr)
         {
