@@ -868,7 +868,7 @@ namespace DFSSearchUI
                 if (plugin != null)
                 {
                     plugin.UpdateItems(context);
-                    ((plugin.TopView as DFSSearchUI.Plugins.CommonTopViewPlugin)).UpdateItems(context);
+                    (plugin.TopView as DFSSearchUI.Plugins.CommonTopViewPlugin).UpdateItems(context);
                 }
 
                 var mainWindow = (MainWindow)Application.Current.MainWindow;

@@ -1511,7 +1511,7 @@ namespace DFSSearchUI.Plugins
                 if (sender != null && sender is ListViewItem)
                 {
                     // Distance from drag start point to current position
-                    var currentPosition = e.GetPosition((sender as ListViewItem));
+                    var currentPosition = e.GetPosition(sender as ListViewItem);
                     var distance = Helper.GetDistance(this.startPoint, currentPosition);
 
                     // Start drag and drop
@@ -1602,7 +1602,7 @@ namespace DFSSearchUI.Plugins
             if (sender != null && sender is ListViewItem)
             {
                 // Drag distance is measured from this point, relative to the row.
-                this.startPoint = e.GetPosition((sender as ListViewItem));
+                this.startPoint = e.GetPosition(sender as ListViewItem);
             }
         }
 
@@ -1818,12 +1818,9 @@ namespace DFSSearchUI.Plugins
             // 5 plus a new 7 give 9, 7, 7 (new), 5. An empty list, or one where every score is at
             // least as high, gets the row appended.
             bool status = false;
-            CommonFileInfo tempCommontFileInfo = new CommonFileInfo();
-
             for (int i = 0; i < this.SearchRet.Count(); i++)
             {
-                tempCommontFileInfo = this.SearchRet[i];
-                if (tempCommontFileInfo.Score < item.Score)
+                if (this.SearchRet[i].Score < item.Score)
                 {
                     this.SearchRet.Insert(i, item);
                     status = true;

@@ -437,7 +437,6 @@ namespace DFSSearchUI.Plugins
             var lastIndex = listview.SelectedIndex;
             if (RightClickMenuHelper.DeleteFile(contextItem))
             {
-                var originMatchs = Items.Where(x => x.Type == contextItem.Type);
                 var item1 = Items.Where(x => x.DocId == contextItem.DocId).FirstOrDefault();
                 Items.Remove(item1);
                 if (listview.Items.Count > 0)
