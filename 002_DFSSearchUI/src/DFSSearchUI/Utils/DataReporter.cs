@@ -145,23 +145,22 @@ namespace DFSSearchUI.Utils
 
 
             // Built outside the IsSupport check, so the search statistics always exist. The model
-            // stores the device as the literal strings "1", "2" and "3" rather than the enum's
-            // numeric value.
+            // stores the device as its enum value written as a string: "1", "2" or "3".
             SearchTimesMap = new Dictionary<SearchDeviceType, SearchTimesModel>();
             SearchTimesMap.Add(SearchDeviceType.LOCAL, new SearchTimesModel()
                                                                 {
-                                                                    SearchDeviceType = 1.ToString(),
+                                                                    SearchDeviceType = ((int)SearchDeviceType.LOCAL).ToString(),
                                                                 });     
             SearchTimesMap.Add(SearchDeviceType.REMOTE, new SearchTimesModel()
                                                                 {
                                                                     InputFrequency = 0,
-                                                                    SearchDeviceType = 2.ToString(),
+                                                                    SearchDeviceType = ((int)SearchDeviceType.REMOTE).ToString(),
                                                                 });
 
             SearchTimesMap.Add(SearchDeviceType.PAD, new SearchTimesModel()
                                                                 {
                                                                     InputFrequency = 0,
-                                                                    SearchDeviceType = 3.ToString(),
+                                                                    SearchDeviceType = ((int)SearchDeviceType.PAD).ToString(),
                                                                 });
         }
 
