@@ -51,7 +51,7 @@ namespace DFSSearchUI
             PluginName = "Best";
             PluginDisplayName = provider.Document.SelectSingleNode("resources/string[@name='IDS_DFSSEARCH_BESTFIT']").InnerText;
             OrderIndex = 0;
-            Category = 1;
+            Category = (int)SearchDeviceType.LOCAL;
             BestVisibility = Visibility.Visible;
         }
         public int Category { get; set; }
@@ -656,12 +656,12 @@ namespace DFSSearchUI
             // A null IsChecked (indeterminate) counts as unchecked.
             if (!mainWindow.RbRemoteDevice.IsChecked.HasValue || !mainWindow.RbRemoteDevice.IsChecked.Value)
             {
-                this.Category = 1;
+                this.Category = (int)SearchDeviceType.LOCAL;
                 return;
             }
             // The unbox throws unless Tag holds a boxed int.
             var category = (int)mainWindow.RbRemoteDevice.Tag;
-            if (category == 2 || category == 3)
+            if (category == (int)SearchDeviceType.REMOTE || category == (int)SearchDeviceType.PAD)
             {
                 this.Category = category;
             }

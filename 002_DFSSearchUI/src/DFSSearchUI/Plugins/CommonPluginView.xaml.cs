@@ -1232,9 +1232,9 @@ namespace DFSSearchUI.Plugins
 
             // Category 3 is sent as 2. The field keeps the new value until ChangeCategory sets it
             // again.
-            if (this.Category == 3)
+            if (this.Category == (int)SearchDeviceType.PAD)
             {
-                this.Category = 2;
+                this.Category = (int)SearchDeviceType.REMOTE;
             }
 
             // Only one next page is held. A filled Cache is not requested again, but the Category
@@ -1684,9 +1684,9 @@ namespace DFSSearchUI.Plugins
             {
                 Logger.Debug("Remote NextPage button clicked, load more data, " + string.Format("deviceType:{0}, fileType:{1}, startIndex:{2}", this.Category, queryType, this.SearchRet.Count));
 
-                if (this.Category == 3)
+                if (this.Category == (int)SearchDeviceType.PAD)
                 {
-                    this.Category = 2;
+                    this.Category = (int)SearchDeviceType.REMOTE;
                 }
 
                 IPCTransport.SearchSpecificType(new SearchSpecificTypeParam_IPC()
@@ -1710,7 +1710,7 @@ namespace DFSSearchUI.Plugins
         private bool IsLocal()
         {
             // Category 1 is the only value treated as local.
-            if (this.Category == 1)
+            if (this.Category == (int)SearchDeviceType.LOCAL)
             {
                 return true;
             }
@@ -1797,7 +1797,7 @@ namespace DFSSearchUI.Plugins
 
                 // Tag must hold a boxed int. Anything else throws and is swallowed below.
                 int currentRemoteDeviceType = (int)mainWindows.RbRemoteDevice.Tag;
-                if (currentRemoteDeviceType == 2 || currentRemoteDeviceType == 3)
+                if (currentRemoteDeviceType == (int)SearchDeviceType.REMOTE || currentRemoteDeviceType == (int)SearchDeviceType.PAD)
                 {
                     this.Category = currentRemoteDeviceType;
                 }

@@ -176,7 +176,7 @@ namespace DFSSearchUI.Plugins
             previewWindowTimer?.Dispose();
             // Category 2, a nonzero CheckFileExist result, or no read access all end at the file
             // icon. No preview timer is started in these cases.
-            if (Category == 2 || IPCTransport.CheckFileExist(SelectedItem.FilePath) != 0 || !IPCTransport.CheckFileReadAccess(SelectedItem.FilePath))
+            if (Category == (int)SearchDeviceType.REMOTE || IPCTransport.CheckFileExist(SelectedItem.FilePath) != 0 || !IPCTransport.CheckFileReadAccess(SelectedItem.FilePath))
             {
                 ShowFileIcon(SelectedItem);
                 return;
