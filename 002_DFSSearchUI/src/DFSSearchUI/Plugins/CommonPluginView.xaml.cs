@@ -835,10 +835,10 @@ namespace DFSSearchUI.Plugins
             // This is the position in the current window, not the absolute Index. Positions 0..4
             // count as a top-5 hit and later ones as not hit. Example: position 4 is top-5,
             // position 5 is not.
-            int clickCount = this.SearchRetView.Items.IndexOf(item);
+            int position = this.SearchRetView.Items.IndexOf(item);
             // A null item or a row no longer in the list records nothing. That is why the delete
             // handlers record before removing.
-            if (clickCount < 0)
+            if (position < 0)
             {
                 return;
             }
@@ -847,12 +847,12 @@ namespace DFSSearchUI.Plugins
             this.ChangeCategory();
             try
             {
-                FileTypeEnum tyleType = item.FileType;
-                switch (tyleType)
+                FileTypeEnum fileType = item.FileType;
+                switch (fileType)
                 {
                     case FileTypeEnum.Doc:
                         {
-                            if (clickCount < 5)
+                            if (position < 5)
                             {
                                 MainWindow.dataReporter.SearchTimesMap[(SearchDeviceType)Category].DocumentsTop5HitCount++;
                             }
@@ -865,7 +865,7 @@ namespace DFSSearchUI.Plugins
                         break;
                     case FileTypeEnum.Img:
                         {
-                            if (clickCount < 5)
+                            if (position < 5)
                             {
                                 MainWindow.dataReporter.SearchTimesMap[(SearchDeviceType)Category].ImagesTop5HitCount++;
                             }
@@ -878,7 +878,7 @@ namespace DFSSearchUI.Plugins
                         break;
                     case FileTypeEnum.Video:
                         {
-                            if (clickCount < 5)
+                            if (position < 5)
                             {
                                 MainWindow.dataReporter.SearchTimesMap[(SearchDeviceType)Category].VideosTop5HitCount++;
                             }
@@ -891,7 +891,7 @@ namespace DFSSearchUI.Plugins
                         break;
                     case FileTypeEnum.Audio:
                         {
-                            if (clickCount < 5)
+                            if (position < 5)
                             {
                                 MainWindow.dataReporter.SearchTimesMap[(SearchDeviceType)Category].AudioTop5HitCount++;
                             }
@@ -904,7 +904,7 @@ namespace DFSSearchUI.Plugins
                         break;
                     case FileTypeEnum.Package:
                         {
-                            if (clickCount < 5)
+                            if (position < 5)
                             {
                                 MainWindow.dataReporter.SearchTimesMap[(SearchDeviceType)Category].ArchivesTop5HitCount++;
                             }
@@ -917,7 +917,7 @@ namespace DFSSearchUI.Plugins
                         break;
                     case FileTypeEnum.Folder:
                         {
-                            if (clickCount < 5)
+                            if (position < 5)
                             {
                                 MainWindow.dataReporter.SearchTimesMap[(SearchDeviceType)Category].FlodersTop5HitCount++;
                             }
@@ -930,7 +930,7 @@ namespace DFSSearchUI.Plugins
                         break;
                     case FileTypeEnum.Other:
                         {
-                            if (clickCount < 5)
+                            if (position < 5)
                             {
                                 MainWindow.dataReporter.SearchTimesMap[(SearchDeviceType)Category].OthersTop5HitCount++;
                             }
