@@ -10,14 +10,18 @@ namespace DFSSearchUI.Utils
     public class WindowHelper
     {
         [DllImport("user32.dll", SetLastError = true)]
-        private static extern bool SetForegroundWindow(IntPtr hWnd);[DllImport("user32.dll")]
+        private static extern bool SetForegroundWindow(IntPtr hWnd);
 
-        private static extern IntPtr GetForegroundWindow();[DllImport("user32.dll")]
+        [DllImport("user32.dll")]
+        private static extern IntPtr GetForegroundWindow();
 
-        private static extern uint GetWindowThreadProcessId(IntPtr hWnd, IntPtr ProcessId);[DllImport("kernel32.dll")]
+        [DllImport("user32.dll")]
+        private static extern uint GetWindowThreadProcessId(IntPtr hWnd, IntPtr ProcessId);
 
-        private static extern uint GetCurrentThreadId();[DllImport("user32.dll", SetLastError = true)]
+        [DllImport("kernel32.dll")]
+        private static extern uint GetCurrentThreadId();
 
+        [DllImport("user32.dll", SetLastError = true)]
         private static extern bool AttachThreadInput(uint idAttach, uint idAttachTo, bool fAttach);
 
         /// <summary>
@@ -26,15 +30,15 @@ namespace DFSSearchUI.Utils
         /// </summary>
         public static bool ForceSetForegroundWindow(IntPtr hWnd)
         {
-            var foreThread = GetForegroundWindow();
+            var foreWindow = GetForegroundWindow();
             // With a null process-id pointer the call returns the thread ID only, which is what
             // AttachThreadInput expects.
-            var foreProcess = GetWindowThreadProcessId(foreThread, IntPtr.Zero);
+            var foreThread = GetWindowThreadProcessId(foreWindow, IntPtr.Zero);
             var appThread = GetCurrentThreadId();
 
-            AttachThreadInput(appThread, foreProcess, true);
+            AttachThreadInput(appThread, foreThread, true);
             var result = SetForegroundWindow(hWnd);
-            AttachThreadInput(appThread, foreProcess, false);
+            AttachThreadInput(appThread, foreThread, false);
             return result;
         }
     }
