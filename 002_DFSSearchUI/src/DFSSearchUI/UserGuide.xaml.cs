@@ -157,15 +157,15 @@ namespace DFSSearchUI
         private void StartNow_Click(object sender, RoutedEventArgs e)
         {
             this.Hide();
-            MainWindow MainWindow = new MainWindow();
+            MainWindow mainWindow = new MainWindow();
             if (App.lan != "zh_CN" && App.lan != "en_US")
             {
                 App.UpdateLanResource();
-                MainWindow.FlowDirection = App.cultureInfo.TextInfo.IsRightToLeft ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
+                mainWindow.FlowDirection = App.cultureInfo.TextInfo.IsRightToLeft ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
             }
-            Application.Current.MainWindow = MainWindow;
-            MainWindow.Show();
-            MainWindow.InitPlugins();
+            Application.Current.MainWindow = mainWindow;
+            mainWindow.Show();
+            mainWindow.InitPlugins();
             this.Close();
         }
 

@@ -1784,19 +1784,19 @@ namespace DFSSearchUI.Plugins
             {
                 // Category changes only when the remote-device radio button is checked and its Tag
                 // is 2 or 3. In every other case, including exceptions, it stays as it is.
-                MainWindow mainWindows = (MainWindow)Application.Current.MainWindow;
-                if (mainWindows == null)
+                MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
+                if (mainWindow == null)
                 {
                     return;
                 }
 
-                if (!mainWindows.RbRemoteDevice.IsChecked.HasValue || !mainWindows.RbRemoteDevice.IsChecked.Value)
+                if (!mainWindow.RbRemoteDevice.IsChecked.HasValue || !mainWindow.RbRemoteDevice.IsChecked.Value)
                 {
                     return;
                 }
 
                 // Tag must hold a boxed int. Anything else throws and is swallowed below.
-                int currentRemoteDeviceType = (int)mainWindows.RbRemoteDevice.Tag;
+                int currentRemoteDeviceType = (int)mainWindow.RbRemoteDevice.Tag;
                 if (currentRemoteDeviceType == (int)SearchDeviceType.REMOTE || currentRemoteDeviceType == (int)SearchDeviceType.PAD)
                 {
                     this.Category = currentRemoteDeviceType;
@@ -2352,19 +2352,19 @@ namespace DFSSearchUI.Plugins
             }
 
             // bestfit view update
-            MainWindow mainWindows = Application.Current.MainWindow as MainWindow;
-            if (mainWindows == null)
+            MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
+            if (mainWindow == null)
             {
                 return;
             }
 
-            BestfitTopView bestfitView = mainWindows.GetBestfitView();
+            BestfitTopView bestfitView = mainWindow.GetBestfitView();
             if (bestfitView == null)
             {
                 return;
             }
 
-            mainWindows.GetBestfitView().UpdateItems(delItem);
+            mainWindow.GetBestfitView().UpdateItems(delItem);
         }
 
         /// <summary>
