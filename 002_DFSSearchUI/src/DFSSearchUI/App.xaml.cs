@@ -143,8 +143,8 @@ namespace DFSSearchUI
             // If the process is missing, only SuggestionPage is shown and no search window loads
             // until a notify arrives. Otherwise, missing consent or a disabled switch ends the
             // app.
-            var arr1 = Process.GetProcessesByName("HwMdcCenter");
-            if (arr1.Length > 0)
+            var msgCenterProcesses = Process.GetProcessesByName("HwMdcCenter");
+            if (msgCenterProcesses.Length > 0)
             {
                 var agree = IPCTransport.IsAgreeClause();
                 if (!agree)
@@ -161,8 +161,8 @@ namespace DFSSearchUI
                     Shutdown();
                     return;
                 }
-                var arr2 = Process.GetProcessesByName("DFSSearchService");
-                if (arr2.Length == 0)
+                var searchServiceProcesses = Process.GetProcessesByName("DFSSearchService");
+                if (searchServiceProcesses.Length == 0)
                 {
                     Logger.Warn("DFSSearchService not running.");
                     IPCTransport.StartUpDFSSearchService();

@@ -122,10 +122,10 @@ namespace DFSSearchUI.Plugins
                         }
                     }
 
-                    var detailsMODIFIED = String.Format(App.provider.Document.SelectSingleNode("resources/string[@name='IDS_DFSSEARCH_MODIFIED_TIME']").InnerText, DateTimeHelper.ConvertTime(message.lastModifyTime));
-                    if (String.IsNullOrEmpty(TbFileTime.Text) || !TbFileTime.Text.Equals(detailsMODIFIED))
+                    var modifiedTimeText = String.Format(App.provider.Document.SelectSingleNode("resources/string[@name='IDS_DFSSEARCH_MODIFIED_TIME']").InnerText, DateTimeHelper.ConvertTime(message.lastModifyTime));
+                    if (String.IsNullOrEmpty(TbFileTime.Text) || !TbFileTime.Text.Equals(modifiedTimeText))
                     {
-                        TbFileTime.Text = detailsMODIFIED;
+                        TbFileTime.Text = modifiedTimeText;
                     }
                 }
             }
@@ -469,8 +469,8 @@ namespace DFSSearchUI.Plugins
                     if (item.FileType == FileTypeEnum.Doc)
                     {
                         // 对不同的文件后缀名赋予不同的控件模板
-                        var extentionName = System.IO.Path.GetExtension(SelectedItem.FilePath);
-                        var templateName = FileExtention2FileIconMap.Instance.GetIconNameByFileExtention(extentionName);
+                        var extension = System.IO.Path.GetExtension(SelectedItem.FilePath);
+                        var templateName = FileExtention2FileIconMap.Instance.GetIconNameByFileExtention(extension);
                         PreviewIcon.Template = Application.Current.FindResource(templateName) as ControlTemplate;
                     }
                     else
@@ -514,8 +514,8 @@ namespace DFSSearchUI.Plugins
                 if (item.FileType == FileTypeEnum.Doc)
                 {
                     // 对不同的文件后缀名赋予不同的控件模板
-                    var extentionName = System.IO.Path.GetExtension(SelectedItem.FilePath);
-                    var templateName = FileExtention2FileIconMap.Instance.GetIconNameByFileExtention(extentionName);
+                    var extension = System.IO.Path.GetExtension(SelectedItem.FilePath);
+                    var templateName = FileExtention2FileIconMap.Instance.GetIconNameByFileExtention(extension);
                     PreviewIcon.Template = Application.Current.FindResource(templateName) as ControlTemplate;
                 }
                 else

@@ -504,10 +504,10 @@ namespace DFSSearchUI.Plugins
                 Category = (int) SearchDeviceType.LOCAL;
                 return;
             }
-            var countTypeInt = (int) mainWindow.RbRemoteDevice.Tag;
-            if (countTypeInt == (int) SearchDeviceType.REMOTE || countTypeInt == (int) SearchDeviceType.PAD)
+            var remoteDeviceType = (int) mainWindow.RbRemoteDevice.Tag;
+            if (remoteDeviceType == (int) SearchDeviceType.REMOTE || remoteDeviceType == (int) SearchDeviceType.PAD)
             {
-                Category = countTypeInt;
+                Category = remoteDeviceType;
             }
         }
 
