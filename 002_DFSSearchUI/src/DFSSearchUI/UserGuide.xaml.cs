@@ -21,17 +21,17 @@ namespace DFSSearchUI
         {
             get
             {
-                return guidPageIndex;
+                return guidePageIndex;
             }
             set
             {
-                guidPageIndex = value;
-                if (guidPageIndex == 1)
+                guidePageIndex = value;
+                if (guidePageIndex == 1)
                 {
                     PrePage.Visibility = Visibility.Hidden;
                     NextPage.Visibility = Visibility.Visible;
                 }
-                else if (guidPageIndex == 4)
+                else if (guidePageIndex == 4)
                 {
                     PrePage.Visibility = Visibility.Visible;
                     NextPage.Visibility = Visibility.Hidden;
@@ -44,7 +44,7 @@ namespace DFSSearchUI
                 }
             }
         }
-        private int guidPageIndex = 1;
+        private int guidePageIndex = 1;
         private System.Timers.Timer timer;
         private Storyboard slideAnimation;
         private ThicknessAnimation thicknessAnimation;
