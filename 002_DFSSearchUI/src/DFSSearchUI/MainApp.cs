@@ -22,7 +22,7 @@ namespace DFSSearchUI
                 // Crash reporting is optional: a failure is only logged and startup continues.
                 CPPDLL.RegisterCrashHandler(true, false, 1);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 Logger.Error($"RegisterCrashHandler Failed");
             }
@@ -41,7 +41,7 @@ namespace DFSSearchUI
                     return;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 Logger.Error($"DFSSearchUI not running. OpenExisting func failed.");
             }
@@ -63,7 +63,7 @@ namespace DFSSearchUI
                     return;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 Logger.Error($"Create EventWaitHandle failed.");
                 return;
@@ -79,7 +79,7 @@ namespace DFSSearchUI
             {
                 openEvent.Dispose();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 Logger.Error($"Dispose failed.");
             }

@@ -129,7 +129,7 @@ namespace DFSSearchUI.Plugins
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("Update selected item carshed");
                 Logger.Debug("Update selected item file info failed");
@@ -224,7 +224,7 @@ namespace DFSSearchUI.Plugins
                     preview.Show();
                     preview.Hide();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     Logger.Debug($"Init preview failed.");
                 }
@@ -275,7 +275,7 @@ namespace DFSSearchUI.Plugins
                             var info = new PreviewTaskInfo(SelectedItem.FilePath, token);
                             preview.PreparePreview(info);
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             Logger.Error($"Prepare preview failed!");
                             ShowFileIcon(SelectedItem);
@@ -306,7 +306,7 @@ namespace DFSSearchUI.Plugins
                             // pane is hidden stays hidden.
                             thumbnailImageContainer.Visibility = this.Visibility;
                         }
-                        catch(Exception ex)
+                        catch(Exception)
                         {
                             Logger.Error($"Something wrong while preview image file!");
                             Logger.Debug($"The image file is: {SelectedItem.FilePath}");
@@ -405,7 +405,7 @@ namespace DFSSearchUI.Plugins
                         thumbnailImage.Source = bitmapImage;
                         thumbnailImageContainer.Visibility = this.Visibility;
                     }
-                    catch(Exception ex)
+                    catch(Exception)
                     {
                         ShowFileIcon(new CommonFileInfo() { FilePath = filePath, FileType = FileTypeEnum.Doc });
                     }
@@ -478,7 +478,7 @@ namespace DFSSearchUI.Plugins
                         PreviewIcon.Template = FindResource(item.FileType.ToString()) as ControlTemplate;
                     }
                 }
-                catch(Exception ex)
+                catch(Exception)
                 {
                     Logger.Debug("PreviewIcon get failed");
                     return;
@@ -595,7 +595,7 @@ namespace DFSSearchUI.Plugins
             {
                 RightClickMenuHelper.OpenFile(SelectedItem);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("process start exception");
             }
@@ -607,7 +607,7 @@ namespace DFSSearchUI.Plugins
             {
                 RightClickMenuHelper.OpenFileFolder(SelectedItem);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("process start exception");
             }

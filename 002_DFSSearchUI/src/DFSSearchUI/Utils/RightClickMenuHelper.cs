@@ -167,7 +167,7 @@ namespace DFSSearchUI.Utils
                     // argument.
                     Process.Start(@"C:\Windows\explorer.exe", @"""" + context.FilePath + @"""");
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     Logger.Error("Open file failed.");
                 }
@@ -185,7 +185,7 @@ namespace DFSSearchUI.Utils
                 };
                 Process.Start(info);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("process start exception");
             }
@@ -200,7 +200,7 @@ namespace DFSSearchUI.Utils
                 info.Verb = "";
                 Process.Start(info);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("process start exception");
             }
@@ -304,7 +304,7 @@ namespace DFSSearchUI.Utils
                     Clipboard.SetFileDropList(filelist);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("setFileDropList failed");
             }
@@ -469,7 +469,7 @@ namespace DFSSearchUI.Utils
                     FileSystem.DeleteDirectory(context.FilePath, UIOption.AllDialogs, RecycleOption.SendToRecycleBin);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("DeleteFileOrFolder crashed");
                 Logger.Debug("files delete exception, error");
@@ -499,7 +499,7 @@ namespace DFSSearchUI.Utils
                     FileSystem.DeleteDirectory(context.FilePath, UIOption.AllDialogs, RecycleOption.SendToRecycleBin);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("DeleteFile crashed");
                 Logger.Debug("files delete exception, error");
@@ -554,7 +554,7 @@ namespace DFSSearchUI.Utils
             {
                 ShowFileInExplorer(Directory.GetParent(FilePath).FullName, FilePath);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("process start exception");
             }
@@ -570,7 +570,7 @@ namespace DFSSearchUI.Utils
                 var fileSubUrl = System.Environment.ExpandEnvironmentVariables(controlPath);
                 ShowFileInExplorer(Directory.GetParent(fileSubUrl).FullName, fileSubUrl);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("process start exception");
             }
@@ -587,7 +587,7 @@ namespace DFSSearchUI.Utils
                 };
                 Process.Start(info);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("OpenDirectoryUWP failed exception");
             }
@@ -645,7 +645,7 @@ namespace DFSSearchUI.Utils
                 };
                 Process.Start(info);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Logger.Error("process start exception");
             }
